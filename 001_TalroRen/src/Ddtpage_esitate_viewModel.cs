@@ -1,0 +1,16 @@
+namespace TalroRen
+{
+    /// <summary>
+    /// Holds the delivery shown on the completed delivery notes page.
+    /// </summary>
+    public class Ddtpage_esitate_viewModel
+    {
+        /// <summary>
+        /// Null until other code assigns it.
+        /// </summary>
+        public Deliveries currDelivery { get; set; }
+
+        public Ddtpage_esitate_viewModel()
+        { }
+    }
+}

@@ -1,0 +1,86 @@
+using Android.Views;
+using Android.Graphics.Drawables;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Android.Views.InputMethods;
+using Rg.Plugins.Popup.Services;
+
+namespace TalroRen.Droid
+{
+    /// <summary>
+    /// Entry renderer with a transparent background, no padding and keyboard action labels chosen
+    /// by ReturnType.
+    /// </summary>
+    public class MyEntryRenderer : EntryRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+
+            if (Control != null)
+            {
+                // A transparent drawable replaces the native underline background.
+                var background = new GradientDrawable();
+                background.SetColor(Xamarin.Forms.Color.Transparent.ToAndroid());
+
+                Control.SetBackground(background);
+
+                Control.SetPadding(0, 0, 0, 0);
+
+
+                var entry = Element as MyEntry;
+
+                if (entry != null)
+                {
+                    SetReturnType(entry);
+                    
+                    Control.EditorAction += (object sender, global::Android.Widget.TextView.EditorActionEventArgs args) =>
+                    {
+                        // Focus stays for Next so it can move to the following field; every other
+                        // action drops focus. Completed fires in both cases.
+                        if (entry.ReturnType != ReturnType.Next)
+                            entry.Unfocus();
+
+                        entry.InvokeCompleted();
+                    };
+                }
+
+            }
+        }
+
+        public MyEntryRenderer(Android.Content.Context context) : base(context)
+        {
+
+        }
+
+        /// <summary>
+        /// Send uses the Go action with its own label; any other type gets Done with no custom
+        /// label.
+        /// </summary>
+        private void SetReturnType(MyEntry entry)
+        {
+            switch (entry.ReturnType)
+            {
+                case ReturnType.Go:
+                    Control.ImeOptions = ImeAction.Go;
+                    Control.SetImeActionLabel("Login", ImeAction.Go);
+                    break;
+                case ReturnType.Next:
+                    Control.ImeOptions = ImeAction.Next;
+                    Control.SetImeActionLabel("Avanti", ImeAction.Next);
+                    break;
+                case ReturnType.Send:
+                    Control.ImeOptions = ImeAction.Go;
+                    Control.SetImeActionLabel("Invia", ImeAction.Go);
+                    break;
+                case ReturnType.Search:
+                    Control.ImeOptions = ImeAction.Search;
+                    Control.SetImeActionLabel("Cerca", ImeAction.Search);
+                    break;
+                default:
+                    Control.ImeOptions = ImeAction.Done;
+                    break;
+            }
+        }
+    }
+}
