@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TalroRen.Views.Login;
-using TalroRen.Views.Home;
+using TalroRen.LIB.Web;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TalroRen.Views;
@@ -93,7 +93,7 @@ namespace TalroRen
         public static Page CHECK_ValidData()
         {
             // Created before CHECK_ValidLoginDate runs, since that calls IMSLIB.
-            if (VELLENO.IMSWEB == null) VELLENO.IMSWEB = new TalroRenWeb();
+            if (VELLENO.IMSWEB == null) VELLENO.IMSWEB = new VellenoWeb();
 
             if (VELLENO.IMSLIB == null)
             {

@@ -22,7 +22,7 @@ namespace TalroRen
         /// page's view model, so callers must pass the matching type for Client, DDT, DetailDDT and
         /// the esitati pages. The Login, Info, Utility, Home and Barcode cases never read it.
         /// </summary>
-        public Bottombarview(IMS.Page curPage, object viewModelpage = null)
+        public Bottombarview(VELLENO.Page curPage, object viewModelpage = null)
         {
             InitializeComponent();
 
@@ -34,7 +34,7 @@ namespace TalroRen
 
             switch (curPage)
             {
-                case IMS.Page.Login:
+                case VELLENO.Page.Login:
                     //info
                     griglia.Children[0].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -68,7 +68,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.Info:
+                case VELLENO.Page.Info:
                     //back
                     griglia.Children[0].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -99,7 +99,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.Utility:
+                case VELLENO.Page.Utility:
                     //back
                     griglia.Children[0].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -127,7 +127,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.Home:
+                case VELLENO.Page.Home:
                     //info
                     griglia.Children[0].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -155,9 +155,9 @@ namespace TalroRen
                             // The map needs delivery data. Each of the three conditions is checked
                             // in order, so a null deliv, a null delivery list or an empty list all
                             // show the same message without reaching the permission check.
-                            if (IMS.deliv == null || IMS.deliv.delivery == null || IMS.deliv.delivery.Count == 0)
+                            if (VELLENO.deliv == null || VELLENO.deliv.delivery == null || VELLENO.deliv.delivery.Count == 0)
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Errore", "Non ci sono elementi da visualizzare", "OK");
-                            else if (!(await IMS.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
+                            else if (!(await VELLENO.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Permesso GPS", "Controllare i permessi GPS per aprire la mappa.", "OK");
                             else
                             {
@@ -182,15 +182,15 @@ namespace TalroRen
                                 // The home page is locked and dimmed before Logout starts, because
                                 // sending pending outcomes can take time. Without this the user
                                 // could tap other controls while data is still being sent.
-                                IMS.home_viewModel.IsBusy = true;
-                                IMS.home_viewModel.Page_IsEnabled = false;
-                                IMS.home_viewModel.Page_Opacity = 0.4;
+                                VELLENO.home_viewModel.IsBusy = true;
+                                VELLENO.home_viewModel.Page_IsEnabled = false;
+                                VELLENO.home_viewModel.Page_Opacity = 0.4;
                                 // Logout replaces MainPage. The flags below are restored on the
                                 // home view model after that replacement.
                                 await Logout();
-                                IMS.home_viewModel.Page_Opacity = 1;
-                                IMS.home_viewModel.Page_IsEnabled = true;
-                                IMS.home_viewModel.IsBusy = false;
+                                VELLENO.home_viewModel.Page_Opacity = 1;
+                                VELLENO.home_viewModel.Page_IsEnabled = true;
+                                VELLENO.home_viewModel.IsBusy = false;
                             }
                         }),
                         NumberOfTapsRequired = 1
@@ -207,7 +207,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.Client:
+                case VELLENO.Page.Client:
                     // The cast yields null if a different view model type is passed. The reload
                     // handler uses this variable directly.
                     var viewModelPage = viewModelpage as Clientpage_viewModel;
@@ -229,7 +229,7 @@ namespace TalroRen
                             // The shared data is refreshed first, and only then is the client list
                             // rebuilt from it. Reversing these two steps would rebuild the list
                             // from the old data.
-                            await IMS.RefreshList();
+                            await VELLENO.RefreshList();
                             viewModelPage.GetClients(null);
                             viewModelPage.Page_IsEnabled = true;
                             viewModelPage.Page_Opacity = 1;
@@ -249,7 +249,7 @@ namespace TalroRen
                             var vmPage = viewModelpage as Clientpage_viewModel;
                             if (vmPage.List == null || vmPage.List.Count == 0)
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Errore", "Non ci sono elementi da visualizzare", "OK");
-                            else if (!(await IMS.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
+                            else if (!(await VELLENO.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Permesso GPS", "Controllare i permessi GPS per aprire la mappa.", "OK");
                             else
                                 await Navigation.PushAsync(new Mappage(vmPage.List, null));
@@ -264,8 +264,8 @@ namespace TalroRen
                             tapCount++;
                             if (tapCount > 1)
                                 return;
-                            griglia.Children[0].Opacity = 0.4;
-                            griglia.Children[0].FadeTo(1, 250, null);
+                            griglia.Children[2].Opacity = 0.4;
+                            griglia.Children[2].FadeTo(1, 250, null);
                             if (this.Navigation.NavigationStack.Count > 0)
                                 this.Navigation.PopToRootAsync();
                         }),
@@ -283,7 +283,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.DDT:
+                case VELLENO.Page.DDT:
                     //search
                     griglia.Children[0].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -315,7 +315,7 @@ namespace TalroRen
                             vmPage.Page_IsEnabled = false;
                             vmPage.Page_Opacity = 0.5;
                             vmPage.IsBusy = true;
-                            await IMS.RefreshList();
+                            await VELLENO.RefreshList();
                             // GetDDT is called with the same arguments on every reload, after
                             // RefreshList has finished.
                             vmPage.GetDDT(null, false);
@@ -333,8 +333,8 @@ namespace TalroRen
                             tapCount++;
                             if (tapCount > 1)
                                 return;
-                            griglia.Children[0].Opacity = 0.4;
-                            griglia.Children[0].FadeTo(1, 250, null);
+                            griglia.Children[2].Opacity = 0.4;
+                            griglia.Children[2].FadeTo(1, 250, null);
                             if (this.Navigation.NavigationStack.Count > 0)
                                 this.Navigation.PopToRootAsync();
                         }),
@@ -352,7 +352,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.DetailDDT:
+                case VELLENO.Page.DetailDDT:
                     //search
                     griglia.Children[0].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -381,7 +381,7 @@ namespace TalroRen
                             // permission check or the map.
                             if (vmPage.currDelivery == null || vmPage.currDelivery.lat == null || vmPage.currDelivery.lon == null || vmPage.currDelivery.lat == "0" || vmPage.currDelivery.lon == "0")
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attenzione", "Non sono state inserite coordinate per questo cliente.", "OK");
-                            else if (!(await IMS.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
+                            else if (!(await VELLENO.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Permesso GPS", "Controllare i permessi GPS per aprire la mappa.", "OK");
                             else
                                 await Navigation.PushAsync(new Mappage(null, vmPage.currDelivery));
@@ -396,8 +396,8 @@ namespace TalroRen
                             tapCount++;
                             if (tapCount > 1)
                                 return;
-                            griglia.Children[0].Opacity = 0.4;
-                            griglia.Children[0].FadeTo(1, 250, null);
+                            griglia.Children[2].Opacity = 0.4;
+                            griglia.Children[2].FadeTo(1, 250, null);
                             if (this.Navigation.NavigationStack.Count > 0)
                                 this.Navigation.PopToRootAsync();
                         }),
@@ -415,7 +415,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.Client_esitati:
+                case VELLENO.Page.Client_esitati:
                     //map
                     griglia.Children[1].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -426,7 +426,7 @@ namespace TalroRen
                             var vmPage = viewModelpage as Clientpage_esitate_viewModel;
                             if (vmPage.list == null || vmPage.list.Count == 0)
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Errore", "Non ci sono elementi da visualizzare", "OK");
-                            else if (!(await IMS.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
+                            else if (!(await VELLENO.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Permesso GPS", "Controllare i permessi GPS per aprire la mappa.", "OK");
                             else
                             {
@@ -473,7 +473,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.DDT_esitati:
+                case VELLENO.Page.DDT_esitati:
                     //map
                     griglia.Children[1].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -484,7 +484,7 @@ namespace TalroRen
                             var vmPage = viewModelpage as Ddtpage_esitate_viewModel;
                             if (vmPage.list == null || vmPage.list.Count == 0)
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Errore", "Non ci sono elementi da visualizzare", "OK");
-                            else if (!(await IMS.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
+                            else if (!(await VELLENO.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Permesso GPS", "Controllare i permessi GPS per aprire la mappa.", "OK");
                             else
                             {
@@ -525,7 +525,7 @@ namespace TalroRen
                         NumberOfTapsRequired = 1
                     });
                     break;
-                case IMS.Page.DetailDDT_esitati:
+                case VELLENO.Page.DetailDDT_esitati:
                     //map
                     griglia.Children[1].GestureRecognizers.Add(new TapGestureRecognizer
                     {
@@ -536,7 +536,7 @@ namespace TalroRen
                             var vmPage = viewModelpage as Detailpage_esitate_viewModel;
                             if (vmPage.currDelivery == null || vmPage.currDelivery.lat == null || vmPage.currDelivery.lon == null || vmPage.currDelivery.lat == "0" || vmPage.currDelivery.lon == "0")
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attenzione", "Non sono state inserite coordinate per questo cliente.", "OK");
-                            else if (!(await IMS.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
+                            else if (!(await VELLENO.CheckPermission<Permissions.LocationWhenInUse>(new Permissions.LocationWhenInUse())))
                                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Permesso GPS", "Controllare i permessi GPS per aprire la mappa.", "OK");
                             else
                                 await Navigation.PushAsync(new Mappage(null, vmPage.currDelivery));
@@ -571,7 +571,7 @@ namespace TalroRen
                     });
                     break;
                 // The barcode page has no tap handlers, so its cells do nothing when tapped.
-                case IMS.Page.Barcode:
+                case VELLENO.Page.Barcode:
                     break;
 
             }
@@ -593,19 +593,19 @@ namespace TalroRen
         private async Task Logout()
         {
             //eventuale invio esiti
-            if ((IMS.package != null && IMS.package.Count > 0) || (IMS.pathList != null && IMS.pathList.Count > 0) || (IMS.signatureList != null && IMS.signatureList.Count > 0))
-                await IMS.SendEsitiAndPictures(IMS.iduser_loginValidation, IMS.borderaux_loginValidation, true);
+            if ((VELLENO.package != null && VELLENO.package.Count > 0) || (VELLENO.pathList != null && VELLENO.pathList.Count > 0) || (VELLENO.signatureList != null && VELLENO.signatureList.Count > 0))
+                await VELLENO.SendEsitiAndPictures(VELLENO.iduser_loginValidation, VELLENO.borderaux_loginValidation, true);
             // These fields are cleared only after the send has completed, because
             // IMS.SendEsitiAndPictures uses the login values.
-            IMS.IMSWEB = null;
-            IMS.init = null;
-            IMS.param = null;
-            IMS.infoDeliv = null;
-            IMS.deliv = null;
+            VELLENO.IMSWEB = null;
+            VELLENO.init = null;
+            VELLENO.param = null;
+            VELLENO.infoDeliv = null;
+            VELLENO.deliv = null;
             // IdUser is reset to 0 and Borderaux to null, so no earlier session identifiers carry
             // over to the next login.
-            IMS.IdUser = 0;
-            IMS.Borderaux = null;
+            VELLENO.IdUser = 0;
+            VELLENO.Borderaux = null;
             // A new NavigationPage rooted at Loginpage replaces MainPage instead of pushing onto
             // the current stack. The old pages, including this bar, are no longer part of
             // navigation, and the back button cannot return to them.

@@ -24,7 +24,7 @@ namespace TalroRen {
             InitializeComponent();
 
             // Reset both here and in OnAppearing, so returning to this page also clears it.
-            IMS.curPage = IMS.Page.NULL;
+            VELLENO.curPage = VELLENO.Page.NULL;
 
             back_stacklayout.GestureRecognizers.Add( new TapGestureRecognizer() {
                 Command = new Command(() => {
@@ -61,7 +61,7 @@ namespace TalroRen {
 
                 // With no stored photo the camera opens immediately. Otherwise the saved file
                 // under IMS.Folder is shown.
-                if (viewModel.foto == null) { takePicture(); } else { getPicture(System.IO.Path.Combine(IMS.Folder, viewModel.foto)); }
+                if (viewModel.foto == null) { takePicture(); } else { getPicture(System.IO.Path.Combine(VELLENO.Folder, viewModel.foto)); }
             } else {
                 // Opened with only a path, the page is view-only: new and delete buttons are
                 // hidden and never wired.
@@ -72,7 +72,7 @@ namespace TalroRen {
         }
 
         protected override void OnAppearing() {
-            IMS.curPage = IMS.Page.NULL;
+            VELLENO.curPage = VELLENO.Page.NULL;
 
             base.OnAppearing();
         }
@@ -149,12 +149,12 @@ namespace TalroRen {
 
         private async void dropLastPhoto(bool confirmed = false) {
             if (confirmed) {
-                DependencyService.Get<IMethods>().DeleteFile(viewModel.foto);
+                DependencyService.Get<IMethods>().DeleteFile(System.IO.Path.Combine(VELLENO.Folder, viewModel.foto));
             } else {
                 // Only the confirmed branch clears foto, the preview and visibility, and closes
                 // the page.
                 if (await DisplayAlert("Elimina", "Sei sicuro di voler eliminare questa foto?", "Sì", "No")) {
-                    DependencyService.Get<IMethods>().DeleteFile(viewModel.foto);
+                    DependencyService.Get<IMethods>().DeleteFile(System.IO.Path.Combine(VELLENO.Folder, viewModel.foto));
                     viewModel.foto = null;
                     viewModel.StackLayout_foto_IsVisible = false;
                     mainPic.Source = null;

@@ -21,7 +21,7 @@ namespace TalroRen
             InitializeComponent();
 
             // This is set before the Bottombarview is built, because that view reads IMS.curPage.
-            IMS.curPage = IMS.Page.DetailDDT_esitati;
+            VELLENO.curPage = VELLENO.Page.DetailDDT_esitati;
 
             selectedDDT = selectedDdt;
             Cliente = clienti;
@@ -38,14 +38,14 @@ namespace TalroRen
             //Top Bar view
             var topbarView = new Topbarview();
             topbarView.HorizontalOptions = LayoutOptions.FillAndExpand;
-            var statusIcon_View = new Statusiconview(IMS.statusicon_viewModel);
+            var statusIcon_View = new Statusiconview(VELLENO.statusicon_viewModel);
             statusIcon_View.HorizontalOptions = LayoutOptions.EndAndExpand;
             mainTop.Children.Add(topbarView);
             mainTop.Children.Add(statusIcon_View);
 
             //Bottom Bar
             detailpage_Esitate_ViewModel.currDelivery = Cliente;
-            var bottombarView = new Bottombarview(IMS.curPage, detailpage_Esitate_ViewModel);
+            var bottombarView = new Bottombarview(VELLENO.curPage, detailpage_Esitate_ViewModel);
             bottom_bar.Children.Add(bottombarView);
 
             //Load Image
@@ -115,14 +115,14 @@ namespace TalroRen
         async void CheckPermissionStorage()
         {
             bool showAlert = false;
-            var PermissionStatus = await IMS.CheckPermission(new Xamarin.Essentials.Permissions.StorageRead());
+            var PermissionStatus = await VELLENO.CheckPermission(new Xamarin.Essentials.Permissions.StorageRead());
             if (!PermissionStatus) showAlert = true;
 
             // Write access is checked only when read access was granted, so the driver sees at
             // most one alert.
             if (!showAlert)
             {
-                PermissionStatus = await IMS.CheckPermission(new Xamarin.Essentials.Permissions.StorageWrite());
+                PermissionStatus = await VELLENO.CheckPermission(new Xamarin.Essentials.Permissions.StorageWrite());
                 if (!PermissionStatus) showAlert = true;
             }
 

@@ -67,11 +67,11 @@ namespace TalroRen
                     esita_stacklayout.FadeTo(1, 250);
                     // The outcome, photo and note screens share IMS.package_temp, so it is created
                     // on first use and kept across taps.
-                    if (IMS.package_temp == null)
+                    if (VELLENO.package_temp == null)
                     {
-                        IMS.package_temp = new Esito();
+                        VELLENO.package_temp = new Esito();
                     }
-                    Navigation.PushAsync(new Esitipage(viewModel, IMS.param.resultsDef, null));
+                    Navigation.PushAsync(new Esitipage(viewModel, VELLENO.param.resultsDef, null));
                 }),
                 NumberOfTapsRequired = 1
             });
@@ -85,13 +85,13 @@ namespace TalroRen
 
                     // Camera permission is checked before storage, so the user sees at most one
                     // denial message per tap.
-                    if (!await IMS.CheckPermission(new Permissions.Camera()))
+                    if (!await VELLENO.CheckPermission(new Permissions.Camera()))
                     {
                         await Application.Current.MainPage.DisplayAlert("Permesso negato", "Hai negato a questa app di accedere alla fotocamera. Controllare i permessi e riprovare", "OK");
                         return;
                     }
 
-                    if (!await IMS.CheckPermission(new Permissions.StorageRead()) || !await IMS.CheckPermission(new Permissions.StorageWrite()))
+                    if (!await VELLENO.CheckPermission(new Permissions.StorageRead()) || !await VELLENO.CheckPermission(new Permissions.StorageWrite()))
                     {
                         await Application.Current.MainPage.DisplayAlert("Permesso negato", "Hai negato a questa app di usare la memoria del dispositivo. Controllare i permessi e riprovare", "OK");
                         return;
@@ -107,9 +107,9 @@ namespace TalroRen
                         return;
                     }
 
-                    if (IMS.package_temp == null)
+                    if (VELLENO.package_temp == null)
                     {
-                        IMS.package_temp = new Esito();
+                        VELLENO.package_temp = new Esito();
                     }
 
                     var cFoto = new Camerapage(viewModel, null);
@@ -126,9 +126,9 @@ namespace TalroRen
                     note_stacklayout.FadeTo(1, 250);
                     // The shared popup slot is overwritten on each tap, so only the most recent
                     // note or signature popup is held in IMS.popup.
-                    IMS.popup = null;
-                    IMS.popup = new Notepopupview(viewModel);
-                    await Navigation.PushPopupAsync(IMS.popup);
+                    VELLENO.popup = null;
+                    VELLENO.popup = new Notepopupview(viewModel);
+                    await Navigation.PushPopupAsync(VELLENO.popup);
                 }),
                 NumberOfTapsRequired = 1
             });
@@ -139,9 +139,9 @@ namespace TalroRen
                 {
                     firma_stacklayout.Opacity = 0.4;
                     firma_stacklayout.FadeTo(1, 250);
-                    IMS.popup = null;
-                    IMS.popup = new Firmapopupview(viewModel);
-                    await Navigation.PushPopupAsync(IMS.popup);
+                    VELLENO.popup = null;
+                    VELLENO.popup = new Firmapopupview(viewModel);
+                    await Navigation.PushPopupAsync(VELLENO.popup);
                 }),
                 NumberOfTapsRequired = 1
             });
@@ -295,9 +295,9 @@ namespace TalroRen
         /// </summary>
         private async void Invia_singola()
         {
-            IMS.UpdateList(viewModel, clients, detailpage_viewModel.documento.id);
+            VELLENO.UpdateList(viewModel, clients, detailpage_viewModel.documento.id);
 
-            IMS.SerializeObject(IMS.deliv, "deliv");
+            VELLENO.SerializeObject(VELLENO.deliv, "deliv");
 
             clients.contieneSalvati = true;
             detailpage_viewModel.IsBusy = false;
@@ -306,7 +306,7 @@ namespace TalroRen
 
             // Returns to the previous page only when the detail screen is the current page, so
             // saving from elsewhere does not pop an unrelated page.
-            if (IMS.curPage == IMS.Page.DetailDDT)
+            if (VELLENO.curPage == VELLENO.Page.DetailDDT)
             {
                 await Navigation.PopAsync();
             }
@@ -335,9 +335,9 @@ namespace TalroRen
             // Coordinates stay at 0,0 when permission is denied or the GPS read fails; sending
             // still proceeds after the alert.
             double[] coord = new double[2];
-            if (await IMS.CheckPermission(new Permissions.LocationWhenInUse()))
+            if (await VELLENO.CheckPermission(new Permissions.LocationWhenInUse()))
             {
-                string result = await IMS.getGPS(coord);
+                string result = await VELLENO.getGPS(coord);
                 if (result != "OK")
                 {
                     await Application.Current.MainPage.DisplayAlert("GPS", result, "OK");
@@ -391,23 +391,23 @@ namespace TalroRen
                             if (ddt.foto != null)
                             {
 
-                                IMS.pathList.Add(ddt.fotoPath);
-                                IMS.home_viewModel.FotoDaInviare = IMS.home_viewModel.FotoDaInviare + 1;
-                                IMS.SerializeObject(IMS.pathList, "pathList");
+                                VELLENO.pathList.Add(ddt.fotoPath);
+                                VELLENO.home_viewModel.FotoDaInviare = VELLENO.home_viewModel.FotoDaInviare + 1;
+                                VELLENO.SerializeObject(VELLENO.pathList, "pathList");
 
                             }
                         }
                         ddt.dainviare = true;
-                        IMS.package.Add(esito);
+                        VELLENO.package.Add(esito);
                     }
 
                 }
                 // The panel's photo is queued once for the whole stop, not once per document.
                 if (viewModel.foto != null)
                 {
-                    IMS.pathList.Add(Path.Combine(IMS.Folder, viewModel.foto));
-                    IMS.home_viewModel.FotoDaInviare = IMS.home_viewModel.FotoDaInviare + 1;
-                    IMS.SerializeObject(IMS.pathList, "pathList");
+                    VELLENO.pathList.Add(Path.Combine(VELLENO.Folder, viewModel.foto));
+                    VELLENO.home_viewModel.FotoDaInviare = VELLENO.home_viewModel.FotoDaInviare + 1;
+                    VELLENO.SerializeObject(VELLENO.pathList, "pathList");
 
                 }
             }
@@ -435,12 +435,12 @@ namespace TalroRen
                         if (ddt.foto != null)
                         {
 
-                            IMS.pathList.Add(ddt.fotoPath);
-                            IMS.home_viewModel.FotoDaInviare = IMS.home_viewModel.FotoDaInviare + 1;
-                            IMS.SerializeObject(IMS.pathList, "pathList");
+                            VELLENO.pathList.Add(ddt.fotoPath);
+                            VELLENO.home_viewModel.FotoDaInviare = VELLENO.home_viewModel.FotoDaInviare + 1;
+                            VELLENO.SerializeObject(VELLENO.pathList, "pathList");
 
                         }
-                        IMS.package.Add(esito);
+                        VELLENO.package.Add(esito);
                         ddt.dainviare = true;
                     }
 
@@ -452,24 +452,24 @@ namespace TalroRen
             // The signature counts toward the pending uploads badge together with photos.
             if (viewModel.signature != null)
             {
-                IMS.signatureList.Add(Path.Combine(IMS.Folder, viewModel.nameSignatureFile), viewModel.signature);
-                IMS.home_viewModel.FotoDaInviare = IMS.home_viewModel.FotoDaInviare + 1;
-                IMS.SerializeObject(IMS.signatureList, "signatureList");
+                VELLENO.signatureList.Add(Path.Combine(VELLENO.Folder, viewModel.nameSignatureFile), viewModel.signature);
+                VELLENO.home_viewModel.FotoDaInviare = VELLENO.home_viewModel.FotoDaInviare + 1;
+                VELLENO.SerializeObject(VELLENO.signatureList, "signatureList");
             }
 
             // The delivery list is updated and persisted before the package is posted, so the
             // local state already marks these documents as to be sent.
-            IMS.UpdateList(viewModel, clients);
+            VELLENO.UpdateList(viewModel, clients);
 
-            IMS.SerializeObject(IMS.deliv, "deliv");
+            VELLENO.SerializeObject(VELLENO.deliv, "deliv");
 
-            IMS.SerializeObject(IMS.package, "package");
+            VELLENO.SerializeObject(VELLENO.package, "package");
 
             // Picture upload runs separately and is not awaited, so posting results does not wait
             // for photos.
-            Task connectiontimer = Task.Factory.StartNew(async () => await IMS.SendPictures());
+            Task connectiontimer = Task.Factory.StartNew(async () => await VELLENO.SendPictures());
 
-            await IMS.PreparePackagePost(IMS.IdUser, IMS.infoDeliv.info[0].idDeliveries, "sendResults", IMS.package);
+            await VELLENO.PreparePackagePost(VELLENO.IdUser, VELLENO.infoDeliv.info[0].idDeliveries, "sendResults", VELLENO.package);
 
             clients.contieneSalvati = false;
             ddtpage_viewModel.IsBusy = false;
@@ -481,7 +481,7 @@ namespace TalroRen
             if (esitatutte || viewModel.cliente.esitato)
             {
 
-                if (IMS.curPage == IMS.Page.DDT)
+                if (VELLENO.curPage == VELLENO.Page.DDT)
                 {
                     await Navigation.PopAsync();
                 }

@@ -22,7 +22,7 @@ namespace TalroRen
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
 
-            var statusicon = new Statusiconview(IMS.statusicon_viewModel)
+            var statusicon = new Statusiconview(VELLENO.statusicon_viewModel)
             {
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
@@ -37,7 +37,7 @@ namespace TalroRen
 
         private void getPicture(string path)
         {
-            byte[] bytearray = DependencyService.Get<IMethods>().GetStream(path, IMS.Folder);
+            byte[] bytearray = DependencyService.Get<IMethods>().GetStream(path, VELLENO.Folder);
             // The factory builds a fresh stream from a copy of the bytes each time, so the image
             // can be reloaded.
             view.Source = ImageSource.FromStream(() => new MemoryStream(bytearray.ToArray()));

@@ -84,7 +84,7 @@ namespace TalroRen
                 viewModel.signature = Convert.ToBase64String(stream.ToArray());
 
                 //Salvo firma
-                DependencyService.Get<IMethods>().SaveStream(stream.ToArray(), IMS.Folder, viewModel.nameSignatureFile);
+                DependencyService.Get<IMethods>().SaveStream(stream.ToArray(), VELLENO.Folder, viewModel.nameSignatureFile);
             }
 
         }

@@ -28,18 +28,18 @@ namespace TalroRen
 
             // Set in both the constructor and OnAppearing so the bottom bar and other shared code
             // see Home both on first creation and when navigating back.
-            IMS.curPage = IMS.Page.Home;
+            VELLENO.curPage = VELLENO.Page.Home;
 
             viewModel = new Homepage_viewModel();
 
             // Published globally before countTotals runs, because countTotals writes into
             // IMS.home_viewModel, not into the local variable.
-            IMS.home_viewModel = viewModel;
-            if (IMS.deliv != null && IMS.deliv.delivery != null && IMS.deliv.delivery.Count > 0)
+            VELLENO.home_viewModel = viewModel;
+            if (VELLENO.deliv != null && VELLENO.deliv.delivery != null && VELLENO.deliv.delivery.Count > 0)
             {
                 // Totals are filled in only when the list holds at least one delivery; otherwise
                 // the labels keep their initial view-model values.
-                IMS.IMSLIB.countTotals(IMS.deliv, IMS.home_viewModel);
+                VELLENO.IMSLIB.countTotals(VELLENO.deliv, VELLENO.home_viewModel);
             }
             // Bound after the totals are computed, so the first layout already shows the counts.
             BindingContext = viewModel;
@@ -47,20 +47,20 @@ namespace TalroRen
             // struttura barra superiore
             Topbarview b = new Topbarview();
             b.HorizontalOptions = LayoutOptions.FillAndExpand;
-            Statusiconview s = new Statusiconview(IMS.statusicon_viewModel);
+            Statusiconview s = new Statusiconview(VELLENO.statusicon_viewModel);
             s.HorizontalOptions = LayoutOptions.EndAndExpand;
             mainTop.Children.Add(b);
             mainTop.Children.Add(s);
 
             // struttura barra inferiore
-            Bottombarview bbv = new Bottombarview(IMS.curPage, null);
+            Bottombarview bbv = new Bottombarview(VELLENO.curPage, null);
             bottom_bar.Children.Add(bbv);
 
             // tapGestureRecognizer consegne
             tapCount = 0;
             // The pending list page is built once here and reused on each tap. If no delivery list
             // exists yet, clientPage stays null.
-            if (IMS.deliv != null)
+            if (VELLENO.deliv != null)
             {
                 clientPage = new Clientpage();
             }
@@ -81,7 +81,7 @@ namespace TalroRen
                     delivery.FadeTo(1);
                     consegne_stat_stacklayout.Opacity = .4;
                     consegne_stat_stacklayout.FadeTo(1);
-                    if (IMS.deliv != null && IMS.deliv.delivery != null && IMS.deliv.delivery.Count > 0)
+                    if (VELLENO.deliv != null && VELLENO.deliv.delivery != null && VELLENO.deliv.delivery.Count > 0)
                     {
                         // The latch stays at 1 after a push; OnAppearing clears it when this page
                         // returns.
@@ -115,7 +115,7 @@ namespace TalroRen
                     // This check is looser than the one on the image tile: it does not test for a
                     // non-empty delivery list, so it can push clientPage while that page is still
                     // null.
-                    if (IMS.deliv != null)
+                    if (VELLENO.deliv != null)
                     {
                         await Navigation.PushAsync(clientPage);
                     }
@@ -144,7 +144,7 @@ namespace TalroRen
                     utility.FadeTo(1);
                     utility_2_stacklayout.Opacity = .4;
                     utility_2_stacklayout.FadeTo(1);
-                    if (IMS.deliv != null)
+                    if (VELLENO.deliv != null)
                     {
                         await Navigation.PushAsync(new Utilitypage());
                     }
@@ -171,7 +171,7 @@ namespace TalroRen
                     utility.FadeTo(1);
                     utility_2_stacklayout.Opacity = .4;
                     utility_2_stacklayout.FadeTo(1);
-                    if (IMS.deliv != null)
+                    if (VELLENO.deliv != null)
                     {
                         // Not awaited, unlike the image tile, so the lambda returns right away.
                         Navigation.PushAsync(new Utilitypage());
@@ -201,7 +201,7 @@ namespace TalroRen
                     delivered.FadeTo(1);
                     consegne_esitate_stat_stacklayout.Opacity = .4;
                     consegne_esitate_stat_stacklayout.FadeTo(1);
-                    if (IMS.deliv != null)
+                    if (VELLENO.deliv != null)
                     {
                         Navigation.PushAsync(new Clientpage_esitate());
                     }
@@ -229,7 +229,7 @@ namespace TalroRen
                     delivered.FadeTo(1);
                     consegne_esitate_stat_stacklayout.Opacity = .4;
                     consegne_esitate_stat_stacklayout.FadeTo(1);
-                    if (IMS.deliv != null)
+                    if (VELLENO.deliv != null)
                     {
                         Navigation.PushAsync(new Clientpage_esitate());
                     }
@@ -246,7 +246,7 @@ namespace TalroRen
 
         protected override void OnAppearing()
         {
-            IMS.curPage = IMS.Page.Home;
+            VELLENO.curPage = VELLENO.Page.Home;
 
             (bottom_bar.Children[0] as Bottombarview).ResetWhenAppearing();
 

@@ -1,11 +1,9 @@
-using TalroRen.API;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net.Http;
 using System.Net.Security;
-using NetworkAccess = Xamarin.Essentials.NetworkAccess;
 
 namespace TalroRen
 {

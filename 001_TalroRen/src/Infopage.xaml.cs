@@ -1,4 +1,3 @@
-using IMS_LIB;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -13,14 +12,14 @@ namespace TalroRen
             InitializeComponent();
             // Set before the bottom bar is built, because the bar receives IMS.curPage and would
             // otherwise get the previous page.
-            IMS.curPage = IMS.Page.Info;
+            VELLENO.curPage = VELLENO.Page.Info;
 
             // IMS.init may be null before login data exists, which counts as not logged in.
-            if (IMS.init != null && IMS.init.login == "valid")
+            if (VELLENO.init != null && VELLENO.init.login == "valid")
             {
                 Topbarview topbar = new Topbarview();
                 topbar.HorizontalOptions = LayoutOptions.FillAndExpand;
-                Statusiconview statusicon = new Statusiconview(IMS.statusicon_viewModel);
+                Statusiconview statusicon = new Statusiconview(VELLENO.statusicon_viewModel);
                 statusicon.HorizontalOptions = LayoutOptions.EndAndExpand;
                 mainTop.Children.Add(topbar);
                 mainTop.Children.Add(statusicon);
@@ -31,12 +30,12 @@ namespace TalroRen
                 mainTop.IsVisible = false;
             }
 
-            Bottombarview bottombar = new Bottombarview(IMS.curPage, null);
+            Bottombarview bottombar = new Bottombarview(VELLENO.curPage, null);
             bottom_bar.Children.Add(bottombar);
 
             // Support_Clicked calls IMS.IMSLIB, so it is created here if no earlier page has done
             // so.
-            if (IMS.IMSLIB == null) IMS.IMSLIB = new TalroRenLib();
+            if (VELLENO.IMSLIB == null) VELLENO.IMSLIB = new TalroRenLib();
             version.Text = "Versione: 1.0.6";
         }
         private void Help_Clicked(object sender, EventArgs e)
@@ -47,7 +46,7 @@ namespace TalroRen
             }
             else
             {
-                IMS.IMSLIB.OpenUrl("https://help.vendor.example/manual");
+                VELLENO.IMSLIB.OpenUrl("https://help.vendor.example/manual");
             }
         }
 
@@ -57,7 +56,7 @@ namespace TalroRen
             {
                 // Any exception from SendMail is caught and reported as a missing or misconfigured
                 // mail client.
-                IMS.IMSLIB.SendMail("support@vendor.example");
+                VELLENO.IMSLIB.SendMail("support@vendor.example");
             }
             catch
             {
@@ -67,7 +66,7 @@ namespace TalroRen
 
         private void Web_Clicked(object sender, EventArgs e)
         {
-            IMS.IMSLIB.OpenUrl("https://www.vendor.example");
+            VELLENO.IMSLIB.OpenUrl("https://www.vendor.example");
         }
 
         protected override void OnAppearing()

@@ -22,16 +22,16 @@ namespace TalroRen
         {
             InitializeComponent();
 
-            IMS.curPage = IMS.Page.NULL;
+            VELLENO.curPage = VELLENO.Page.NULL;
 
             Topbarview top = new Topbarview() { HorizontalOptions = LayoutOptions.FillAndExpand };
-            Statusiconview status = new Statusiconview(IMS.statusicon_viewModel) { HorizontalOptions = LayoutOptions.EndAndExpand };
+            Statusiconview status = new Statusiconview(VELLENO.statusicon_viewModel) { HorizontalOptions = LayoutOptions.EndAndExpand };
 
             mainTop.Children.Add(top);
             mainTop.Children.Add(status);
 
             //GESTIONE DELLE VARIE POSIZIONI DA PASSARE ALLA MAPPA
-            ListTutte = IMS.deliv.delivery;
+            ListTutte = VELLENO.deliv.delivery;
             // ListTutte holds the same list object as IMS.deliv.delivery. The filters therefore
             // read its current contents each time they run.
             ListMany = many;

@@ -17,11 +17,11 @@ namespace TalroRen
             
             InitializeComponent();
             // On the login page the back button is hidden, since there is nothing to return to.
-            if (IMS.curPage == IMS.Page.Login)
+            if (VELLENO.curPage == VELLENO.Page.Login)
             {
                 back_button.IsVisible = false;
             }
-            if (IMS.init == null || IMS.init.login == null)
+            if (VELLENO.init == null || VELLENO.init.login == null)
             {
                 
                 stringa_login.Text = "Login invalido. Attenzione, contattare l'assistenza.";
@@ -31,8 +31,8 @@ namespace TalroRen
                 
                 // Shows two lines: driver and carrier, then plate, zone and delivery batch, all
                 // taken from the first info entry.
-                stringa_login.Text = IMS.infoDeliv.info[0].driver + " - " + IMS.infoDeliv.info[0].transporter + "\n";
-                stringa_login.Text += IMS.infoDeliv.info[0].plate + " - " + IMS.infoDeliv.info[0].zone + " - " + IMS.infoDeliv.info[0].idDeliveries;
+                stringa_login.Text = VELLENO.infoDeliv.info[0].driver + " - " + VELLENO.infoDeliv.info[0].transporter + "\n";
+                stringa_login.Text += VELLENO.infoDeliv.info[0].plate + " - " + VELLENO.infoDeliv.info[0].zone + " - " + VELLENO.infoDeliv.info[0].idDeliveries;
             }
 
             var BackGesture = new Xamarin.Forms.TapGestureRecognizer();

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading.Tasks;
+using TalroRen.LIB.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -49,7 +50,7 @@ namespace TalroRen
         public static int ScreenHeight { get; set; }
         public static int ScreenWidth { get; set; }
 
-        public static TalroRenWeb IMSWEB;
+        public static VellenoWeb IMSWEB;
         public static TalroRenLib IMSLIB;
 
         public static FtpService FtpService; 
@@ -604,8 +605,8 @@ namespace TalroRen
                     {
                         if (doc.dainviare)
                         {
-                            // A document saved earlier keeps its stored outcome, date and time;
-                            // only the signer and signature are overwritten.
+                            // A document saved earlier keeps its stored outcome; the date, time,
+                            // signer and signature file name are set for every document.
                             if (!doc.salvato)
                             {
                                 doc.colorEsito = viewModel.coloreElemento;
@@ -615,11 +616,11 @@ namespace TalroRen
                                 doc.esito = viewModel.esito;
                                 doc.note = viewModel.note;
                                 doc.foto = viewModel.foto;
-                                doc.data = viewModel.data;
-                                doc.ora = viewModel.ora;
                             }
+                            doc.data = viewModel.data;
+                            doc.ora = viewModel.ora;
                             doc.chifirma = viewModel.chifirma;
-                            doc.signature = viewModel.signature;
+                            doc.signature = viewModel.nameSignatureFile;
                             doc.esitato = true;
                             // Invariant culture makes "12.5" mean 12.5 on any device locale. For
                             // example, weight "12.5" and cash "30" move 12.5 kg and 30 € from the

@@ -11,7 +11,6 @@ namespace TalroRen.LIB.Web
 
         public STDFtp()
         {
-            data = new FtpData();
         }
 
         /// <summary>
@@ -20,6 +19,7 @@ namespace TalroRen.LIB.Web
         /// </summary>
         public async Task<Boolean> SendFilesByFTP(List<string> originFile)
         {
+            data = new FtpData();
             foreach (var file in originFile)
             {
                 if (DependencyService.Get<IMethods>().FileExist(file))
@@ -56,7 +56,7 @@ namespace TalroRen.LIB.Web
     /// FTP connection settings, copied from VELLENO.param when the object is created; later
     /// changes to param are not picked up.
     /// </summary>
-    class FtpData
+    public class FtpData
     {
         #region Variables
         private string _username;
@@ -143,6 +143,15 @@ namespace TalroRen.LIB.Web
             Server = VELLENO.param.FTPServer;
             ServerFolder = VELLENO.param.FTPPath;
             Port = VELLENO.param.FTPPort;
+        }
+
+        public FtpData(string username, string password, string server, string serverFolder, int port)
+        {
+            Username = username;
+            Password = password;
+            Server = server;
+            ServerFolder = serverFolder;
+            Port = port.ToString();
         }
         #endregion
     }

@@ -79,11 +79,10 @@ namespace TalroRen.LIB.Web
             try
             {
                 var jsonResult = await response.Content.ReadAsStringAsync();
-                // Strips a fixed wrapper from the response: 12 characters from index 2 here and
-                // the last character below, so for example {"aaaaaaaaaaa:[1]} becomes {[1] and
-                // then {[1. The response must therefore be at least 14 characters long; a shorter
-                // one throws and gives default(T).
-                jsonResult = jsonResult.Remove(2, 12);
+                // Strips the wrapper {"fromServer": from the response: 14 characters from index 0
+                // here and the closing brace below, so {"fromServer":{"a":1}} becomes {"a":1}. A
+                // shorter response throws and gives default(T).
+                jsonResult = jsonResult.Remove(0, 14);
 
                 var Obj = JsonConvert.DeserializeObject<T>(jsonResult.Remove(jsonResult.Length - 1));
                 return Obj;

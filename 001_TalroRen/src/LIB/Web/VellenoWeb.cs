@@ -66,7 +66,7 @@ namespace TalroRen.LIB.Web
     {
         #region Variables
 
-        CLFtp Ftp;
+        STDFtp Ftp;
         STDJson Json;
         
         #endregion Variables
@@ -76,7 +76,7 @@ namespace TalroRen.LIB.Web
         public VellenoWeb()
         {
             Json = new STDJson();
-            Ftp = new CLFtp();
+            Ftp = new STDFtp();
         }
 
         #endregion Constructor
@@ -116,7 +116,7 @@ namespace TalroRen.LIB.Web
         {
             get
             {
-                return "https://api.example/";
+                return Environment.GetEnvironmentVariable("TALROREN_API_URL") ?? "https://api.example/";
             }
         }
 

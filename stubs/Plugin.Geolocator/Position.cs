@@ -1,0 +1,15 @@
+// Stand-in for the Xam.Plugin.Geolocator package: a location fix.
+namespace Plugin.Geolocator.Abstractions
+{
+    public class Position
+    {
+        public Position(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+
+        public double Latitude { get; }
+        public double Longitude { get; }
+    }
+}
