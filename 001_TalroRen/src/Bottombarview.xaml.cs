@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TalroRen.Views.Login;
 
 namespace TalroRen
 {
@@ -437,7 +438,7 @@ namespace TalroRen
                                 foreach (var del in vmPage.list)
                                     if (del.lat != null && del.lon != null && del.lat != "0" && del.lon != "0")
                                     {
-                                        await Navigation.PushAsync(new Mappage(vmPage.list, currDelivery: null));
+                                        await Navigation.PushAsync(new Mappage(vmPage.list, one: null));
                                         break;
                                     }
                             }
@@ -491,7 +492,7 @@ namespace TalroRen
                                 foreach (var del in vmPage.list)
                                     if (del.lat != null && del.lon != null && del.lat != "0" && del.lon != "0")
                                     {
-                                        await Navigation.PushAsync(new Mappage(vmPage.list,currDelivery:null));
+                                        await Navigation.PushAsync(new Mappage(vmPage.list,one:null));
                                         break;
                                     }
                             }

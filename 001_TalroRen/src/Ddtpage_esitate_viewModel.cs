@@ -10,6 +10,11 @@ namespace TalroRen
         /// </summary>
         public Deliveries currDelivery { get; set; }
 
+        /// <summary>
+        /// The page's client alone, as the list the bottom bar's map opens.
+        /// </summary>
+        public System.Collections.Generic.List<Deliveries> list { get; set; }
+
         public Ddtpage_esitate_viewModel()
         { }
     }

@@ -2,6 +2,7 @@ namespace TalroRen
 {
     using System;
     using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
     using System.Collections.Generic;
     using Xamarin.Forms.Maps;
     using Microsoft.AppCenter.Analytics;

@@ -191,14 +191,39 @@ namespace TalroRen.LIB.Web
             return result.content;
         }
 
-        public async Task<Boolean> PostViaFtp(List<string> filePath)
+        /// <summary>
+        /// Sends the photos, then each signature (key: file path, value: base64 PNG) under its own
+        /// file name. When all are sent the signature list is cleared; on a failure it is saved
+        /// for a retry and false is returned. Either collection may be null.
+        /// </summary>
+        public async Task<Boolean> PostViaFtp(List<string> filePath, Dictionary<string, string> signatureList)
         {
             // FtpData reads its credentials from VELLENO.param when it is constructed, so the
             // parameters have to be loaded before an upload.
             if (VELLENO.param == null)
                 VELLENO.DeserializeObject("param");
 
-            return await Ftp.SendFilesByFTP(filePath);
+            if (filePath != null && !await Ftp.SendFilesByFTP(filePath)) return false;
+            if (signatureList == null) return true;
+
+            var methods = Xamarin.Forms.DependencyService.Get<IMethods>();
+            var data = new FtpData();
+            foreach (var signature in signatureList)
+            {
+                string name = methods.GetNameFromPath(signature.Key);
+                // A file deleted since (e.g. by the daily cleanup) is written back from its base64.
+                if (!methods.FileExist(signature.Key))
+                    methods.SaveStream(Convert.FromBase64String(signature.Value), methods.GetFolderFromPath(signature.Key), name);
+
+                if (!await methods.SendFileViaFtp(data.Username, data.Password, methods.GetStream(signature.Key), data.Server, data.ServerFolder, data.Port, name))
+                {
+                    VELLENO.SerializeObject(VELLENO.signatureList, "signatureList");
+                    return false;
+                }
+            }
+            VELLENO.signatureList.Clear();
+            VELLENO.signatureListSerialized = null;
+            return true;
         }
 
 
