@@ -56,7 +56,7 @@ namespace TalroRen
 
             if (parentEsito == null)
             {
-                await Navigation.PushSingleAsync(new Esitipage(viewModel, item.resultsDef2, item));
+                await Navigation.PushAsync(new Esitipage(viewModel, item.resultsDef2, item));
                 return;
             }
 

@@ -3,6 +3,7 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TalroRen.BorderlessEditor), typeof(TalroRen.Droid.BorderlessEditorRenderer))]
 namespace TalroRen.Droid
 {
   public class BorderlessEditorRenderer : EditorRenderer

@@ -3,6 +3,7 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TalroRen.ExtendedEditor), typeof(TalroRen.Droid.ExtendedEditorRenderer))]
 namespace TalroRen.Droid
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using System.IO;
 using Android.OS;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroRen.Droid.FileManagerImplementation))]
 namespace TalroRen.Droid
 {
     public class FileManagerImplementation : IAppFileManager

@@ -2,7 +2,9 @@ using System;
 using System.Net;
 using System.Threading.Tasks;
 using TalroRen;
+using TalroRen.LIB.Web;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroRen.Droid.FtpServiceImplementation))]
 namespace TalroRen.Droid
 {
     public class FtpServiceImplementation : IAppFtpService
@@ -40,7 +42,7 @@ namespace TalroRen.Droid
                     // Any 2xx code counts as sent; FTP completion replies such as 226 or 250 fall
                     // in this range.
                     if ((int)code >= 200 && (int)code <= 299)
-                        return new Outcome<FtpStates, FtpException>(FtpStates.Sent);
+                        return new Outcome<FtpStates, FtpException>(FtpStates.Send);
                     else
                         return new Outcome<FtpStates, FtpException>(new FtpException(FtpException.Types.Message, response.StatusCode.ToString() + " - " + response.StatusDescription));
                 }

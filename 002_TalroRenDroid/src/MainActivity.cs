@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Runtime;
 using Android.OS;
 using Xamarin.Forms.Platform.Android;
 using Android.Views;

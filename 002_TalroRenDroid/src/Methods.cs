@@ -1,12 +1,9 @@
 using System;
 using System.Threading.Tasks;
 using Android;
-using Android.Provider;
 using Android.Content;
 using Android.Content.PM;
 using Android.Net;
-using Android.Support.V4.Content;
-using Android.Support.V4.App;
 using Java.IO;
 using System.Net.Http;
 using System.Net;
@@ -15,6 +12,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(TalroRen.Droid.Methods))]
 namespace TalroRen.Droid
 {
     public class Methods : IMethods

@@ -6,6 +6,7 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TalroRen.MyButton), typeof(TalroRen.Droid.MyButtonRenderer))]
 namespace TalroRen.Droid
 {
     /// <summary>

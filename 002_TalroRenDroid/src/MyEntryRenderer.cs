@@ -5,6 +5,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Views.InputMethods;
 using Rg.Plugins.Popup.Services;
 
+[assembly: ExportRenderer(typeof(TalroRen.MyEntry), typeof(TalroRen.Droid.MyEntryRenderer))]
 namespace TalroRen.Droid
 {
     /// <summary>
@@ -36,9 +37,9 @@ namespace TalroRen.Droid
                     
                     Control.EditorAction += (object sender, global::Android.Widget.TextView.EditorActionEventArgs args) =>
                     {
-                        // Focus stays for Next so it can move to the following field; every other
+                        // Focus stays for Avanti so it can move to the following field; every other
                         // action drops focus. Completed fires in both cases.
-                        if (entry.ReturnType != ReturnType.Next)
+                        if (entry.ReturnType != ReturnType.Avanti)
                             entry.Unfocus();
 
                         entry.InvokeCompleted();
@@ -61,19 +62,19 @@ namespace TalroRen.Droid
         {
             switch (entry.ReturnType)
             {
-                case ReturnType.Go:
+                case ReturnType.Login:
                     Control.ImeOptions = ImeAction.Go;
                     Control.SetImeActionLabel("Login", ImeAction.Go);
                     break;
-                case ReturnType.Next:
+                case ReturnType.Avanti:
                     Control.ImeOptions = ImeAction.Next;
                     Control.SetImeActionLabel("Avanti", ImeAction.Next);
                     break;
-                case ReturnType.Send:
+                case ReturnType.Invia:
                     Control.ImeOptions = ImeAction.Go;
                     Control.SetImeActionLabel("Invia", ImeAction.Go);
                     break;
-                case ReturnType.Search:
+                case ReturnType.Cerca:
                     Control.ImeOptions = ImeAction.Search;
                     Control.SetImeActionLabel("Cerca", ImeAction.Search);
                     break;

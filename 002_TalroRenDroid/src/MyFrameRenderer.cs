@@ -10,6 +10,7 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 
+[assembly: ExportRenderer(typeof(TalroRen.MyFrame), typeof(TalroRen.Droid.MyFrameRenderer))]
 namespace TalroRen.Droid
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Runtime.Versioning;
 using Android.Content;
 using Android.OS;
 using Java.IO;
-using Java.Net;
 using Xamarin.Forms;
 using static Xamarin.Forms.Color;
 

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using TalroRen;
 using Android.Gms.Maps.Model;
 
+[assembly: ExportRenderer(typeof(TalroRen.CustomMap), typeof(CustomRenderer.Droid.CustomMapRenderer))]
 namespace CustomRenderer.Droid
 {
     /// <summary>
