@@ -25,6 +25,7 @@ namespace Android.StandIn
         readonly object gate = new object();
         readonly List<Alert> alerts = new List<Alert>();
         readonly List<Timer> timers = new List<Timer>();
+        readonly Dictionary<Timer, DateTime> due = new Dictionary<Timer, DateTime>();
         readonly List<Exception> errors = new List<Exception>();
         readonly List<string> opened = new List<string>();
         NavigationPage shownNavigation;
@@ -251,11 +252,28 @@ namespace Android.StandIn
             timer = new Timer(_ => Main.Enqueue(() =>
             {
                 if (callback())
-                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                    Arm(timer, interval);
+                else
+                    lock (gate) due.Remove(timer);
             }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
             lock (gate)
                 timers.Add(timer);
+            Arm(timer, interval);
+        }
+
+        void Arm(Timer timer, TimeSpan interval)
+        {
+            lock (gate)
+                due[timer] = DateTime.UtcNow + interval;
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>Time passes on the device: each timer that runs out within the span fires now.</summary>
+        public void Elapse(TimeSpan span)
+        {
+            lock (gate)
+                foreach (var entry in due.Where(e => e.Value <= DateTime.UtcNow + span).ToList())
+                    entry.Key.Change(TimeSpan.Zero, Timeout.InfiniteTimeSpan);
         }
 
         /// <summary>

@@ -210,6 +210,12 @@ namespace Android.StandIn
             Act(handset => handset.Deliver(handset.App.SendResume));
         }
 
+        /// <summary>Time passes on the device: the timers that run out within the span fire.</summary>
+        public static void Elapse(TimeSpan span)
+        {
+            Act(handset => handset.Elapse(span));
+        }
+
         /// <summary>Reads the screen until it contains the text; false if the time runs out or the app ends.</summary>
         public static bool WaitFor(string text, TimeSpan timeout)
         {
