@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Android.StandIn;
 using Xunit;
 
@@ -48,6 +50,31 @@ namespace TalroRen.Tests
             Phone.Type("Codice borderaux", "B100");
             Phone.Tap("Login");
             See("Homepage");
+        }
+
+        [Fact]
+        public void J2_ALoginPastItsLimitIsEndedAsASlowConnection()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            var api = Environment.GetEnvironmentVariable("TALROREN_API_URL");
+            try
+            {
+                Environment.SetEnvironmentVariable("TALROREN_API_URL", $"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/");
+                Launch();
+                Phone.Type("Codice tessera", "1001");
+                Phone.Type("Codice borderaux", "B100");
+                Phone.Tap("Login");
+                Phone.Elapse(TimeSpan.FromSeconds(20));
+                See("Connessione lenta");
+                Phone.Answer(true);
+                Assert.StartsWith("Loginpage", Phone.Screen());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALROREN_API_URL", api);
+                silent.Stop();
+            }
         }
     }
 }
