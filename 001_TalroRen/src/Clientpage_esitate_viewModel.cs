@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 
 namespace TalroRen
 {
@@ -7,7 +6,7 @@ namespace TalroRen
     /// State of the completed clients page: list holds the clients with at least one esitato
     /// document; the bottom bar hands it to the map.
     /// </summary>
-    public class Clientpage_esitate_viewModel : INotifyPropertyChanged
+    public class Clientpage_esitate_viewModel : Page_viewModel
     {
         List<Deliveries> _list;
 
@@ -28,15 +27,5 @@ namespace TalroRen
                 OnPropertyChanged("list");
             }
         }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 
 namespace TalroRen
@@ -9,19 +8,13 @@ namespace TalroRen
     /// State of the client list: List holds the clients still to deliver as GetClients last built
     /// it; the bottom bar reads it for the map and calls GetClients after a reload.
     /// </summary>
-    public class Clientpage_viewModel : INotifyPropertyChanged
+    public class Clientpage_viewModel : Page_viewModel
     {
         List<Deliveries> _list;
-        bool _isBusy;
-        bool _page_IsEnabled;
-        double _page_Opacity;
 
         public Clientpage_viewModel()
         {
             List = new List<Deliveries>();
-            IsBusy = false;
-            Page_IsEnabled = true;
-            Page_Opacity = 1;
         }
 
         public List<Deliveries> List
@@ -34,45 +27,6 @@ namespace TalroRen
             {
                 _list = value;
                 OnPropertyChanged("List");
-            }
-        }
-
-        public bool IsBusy
-        {
-            get
-            {
-                return _isBusy;
-            }
-            set
-            {
-                _isBusy = value;
-                OnPropertyChanged("IsBusy");
-            }
-        }
-
-        public bool Page_IsEnabled
-        {
-            get
-            {
-                return _page_IsEnabled;
-            }
-            set
-            {
-                _page_IsEnabled = value;
-                OnPropertyChanged("Page_IsEnabled");
-            }
-        }
-
-        public double Page_Opacity
-        {
-            get
-            {
-                return _page_Opacity;
-            }
-            set
-            {
-                _page_Opacity = value;
-                OnPropertyChanged("Page_Opacity");
             }
         }
 
@@ -96,15 +50,5 @@ namespace TalroRen
 
             List = clients.ToList();
         }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

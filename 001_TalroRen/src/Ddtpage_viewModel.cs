@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using Xamarin.Forms;
 
@@ -10,19 +9,13 @@ namespace TalroRen
     /// first child is the Esitaview the bar's first cell hides and shows; Esitaview locks the page
     /// through IsBusy, Page_IsEnabled and Page_Opacity while it sends.
     /// </summary>
-    public class Ddtpage_viewModel : INotifyPropertyChanged
+    public class Ddtpage_viewModel : Page_viewModel
     {
         List<DDT> _list;
-        bool _isBusy;
-        bool _page_IsEnabled;
-        double _page_Opacity;
 
         public Ddtpage_viewModel()
         {
             List = new List<DDT>();
-            IsBusy = false;
-            Page_IsEnabled = true;
-            Page_Opacity = 1;
         }
 
         public Deliveries currDelivery { get; set; }
@@ -45,45 +38,6 @@ namespace TalroRen
             }
         }
 
-        public bool IsBusy
-        {
-            get
-            {
-                return _isBusy;
-            }
-            set
-            {
-                _isBusy = value;
-                OnPropertyChanged("IsBusy");
-            }
-        }
-
-        public bool Page_IsEnabled
-        {
-            get
-            {
-                return _page_IsEnabled;
-            }
-            set
-            {
-                _page_IsEnabled = value;
-                OnPropertyChanged("Page_IsEnabled");
-            }
-        }
-
-        public double Page_Opacity
-        {
-            get
-            {
-                return _page_Opacity;
-            }
-            set
-            {
-                _page_Opacity = value;
-                OnPropertyChanged("Page_Opacity");
-            }
-        }
-
         /// <summary>
         /// Rebuilds List from currDelivery's documents whose esitato equals esitati; with a search
         /// text only the documents whose number contains it.
@@ -101,15 +55,5 @@ namespace TalroRen
 
             List = docs.ToList();
         }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

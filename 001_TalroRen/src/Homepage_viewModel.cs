@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Globalization;
 
 namespace TalroRen
@@ -8,7 +7,7 @@ namespace TalroRen
     /// Totals shown on Home. Each number's setter also raises its Label_ caption, so the page
     /// shows e.g. "Peso: 12.5 KG" as soon as the weight changes.
     /// </summary>
-    public class Homepage_viewModel : INotifyPropertyChanged
+    public class Homepage_viewModel : Page_viewModel
     {
         int _spedizioni_daConsegnare;
         double _spedizioni_peso;
@@ -21,15 +20,6 @@ namespace TalroRen
         double _esitate_contrassegno;
         int _esitiDaInviare;
         int _fotoDaInviare;
-        bool _isBusy;
-        bool _page_IsEnabled;
-        double _page_Opacity;
-
-        public Homepage_viewModel()
-        {
-            Page_IsEnabled = true;
-            Page_Opacity = 1;
-        }
 
         public int Spedizioni_daConsegnare
         {
@@ -193,45 +183,6 @@ namespace TalroRen
             }
         }
 
-        public bool IsBusy
-        {
-            get
-            {
-                return _isBusy;
-            }
-            set
-            {
-                _isBusy = value;
-                OnPropertyChanged("IsBusy");
-            }
-        }
-
-        public bool Page_IsEnabled
-        {
-            get
-            {
-                return _page_IsEnabled;
-            }
-            set
-            {
-                _page_IsEnabled = value;
-                OnPropertyChanged("Page_IsEnabled");
-            }
-        }
-
-        public double Page_Opacity
-        {
-            get
-            {
-                return _page_Opacity;
-            }
-            set
-            {
-                _page_Opacity = value;
-                OnPropertyChanged("Page_Opacity");
-            }
-        }
-
         public string Label_spedizioni_daConsegnare { get { return "Da consegnare: " + Spedizioni_daConsegnare; } }
         public string Label_spedizioni_peso { get { return "Peso: " + Numero(Spedizioni_peso) + " KG"; } }
         public string Label_spedizioni_colli { get { return "Colli: " + Spedizioni_colli; } }
@@ -255,19 +206,5 @@ namespace TalroRen
         {
             return (Math.Round(value, 2) + 0.0).ToString(CultureInfo.InvariantCulture);
         }
-
-        /// <summary>
-        /// Each property passes its own name as a string, so renaming a property means updating
-        /// that string too.
-        /// </summary>
-        private void OnPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

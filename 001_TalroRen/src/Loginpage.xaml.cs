@@ -15,7 +15,7 @@ namespace TalroRen.Views.Login
         /// </summary>
         const int LoginTimeoutSeconds = 20;
 
-        public Loginpage_viewModel viewModel;
+        public Page_viewModel viewModel;
 
         /// <summary>
         /// True while a login runs; a second tap or keyboard action is ignored meanwhile, and the
@@ -35,7 +35,7 @@ namespace TalroRen.Views.Login
             // Set before the bars are built, since Topbarview and Bottombarview read it.
             VELLENO.curPage = VELLENO.Page.Login;
 
-            viewModel = new Loginpage_viewModel();
+            viewModel = new Page_viewModel();
             BindingContext = viewModel;
 
             // The top bar shows the driver's data, so it is built only for a valid login, as on

@@ -1,5 +1,5 @@
 // Stands in for the company server of the TalroRen app: the web API the app posts to
-// (api/talroren/api.php, DESIGN §5) and the store page the app reads its latest version from.
+// (api/talroren/api.php) and the store page the app reads its latest version from.
 //
 // Usage: Server [PORT] [--port N] [--data FILE] [--ftp-host HOST] [--ftp-port N] [--ftp-user USER]
 //               [--ftp-password PASS] [--ftp-path PATH] [--store-version VERSION]

@@ -3,21 +3,14 @@ using System.ComponentModel;
 namespace TalroRen
 {
     /// <summary>
-    /// State of the login page: IsBusy runs the activity indicator while a login is in progress,
-    /// Page_IsEnabled and Page_Opacity lock and dim the page meanwhile.
+    /// What the pages' view models share: IsBusy runs the activity indicator, Page_IsEnabled and
+    /// Page_Opacity lock and dim the page while work runs.
     /// </summary>
-    public class Loginpage_viewModel : INotifyPropertyChanged
+    public class Page_viewModel : INotifyPropertyChanged
     {
         bool _isBusy;
-        bool _page_IsEnabled;
-        double _page_Opacity;
-
-        public Loginpage_viewModel()
-        {
-            IsBusy = false;
-            Page_IsEnabled = true;
-            Page_Opacity = 1;
-        }
+        bool _page_IsEnabled = true;
+        double _page_Opacity = 1;
 
         public bool IsBusy
         {
@@ -58,7 +51,7 @@ namespace TalroRen
             }
         }
 
-        private void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
