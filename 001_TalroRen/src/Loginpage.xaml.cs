@@ -217,14 +217,9 @@ namespace TalroRen.Views.Login
             if (message != null)
             {
                 await DisplayAlert("Attenzione", message, "OK");
+                // No list for this code: the driver stays here.
                 if (message.StartsWith("Impossibile caricare le consenge"))
-                {
-                    // No list for this code: the driver stays here, and a restart does not take
-                    // this attempt for a login.
-                    VELLENO.IdUser = 0;
-                    VELLENO.Borderaux = null;
                     return;
-                }
             }
 
             loginRunning = false;
