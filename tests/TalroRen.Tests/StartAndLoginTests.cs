@@ -23,6 +23,31 @@ namespace TalroRen.Tests
         }
 
         [Fact]
+        public void J1_AnExpiredLoginEmptiesTheMediaFolderUnlessPhotosArePending()
+        {
+            Launch();
+            Login();
+            var photo = Path.Combine(Phone.DeviceDir, "files/Pictures/Test/old.jpg");
+            File.WriteAllBytes(photo, new byte[] { 1 });
+            Phone.Run(() =>
+            {
+                VELLENO.lastDate = DateTime.Now.AddDays(-1).ToString("yyyyMMdd");
+                VELLENO.SerializeObject(new List<string> { photo }, "pathList");
+            });
+            Phone.End();
+
+            Launch();
+            Assert.StartsWith("Loginpage", Phone.Screen());
+            Assert.True(File.Exists(photo));
+            Phone.Run(() => VELLENO.pathListSerialized = null);
+            Phone.End();
+
+            Launch();
+            Assert.StartsWith("Loginpage", Phone.Screen());
+            Assert.False(File.Exists(photo));
+        }
+
+        [Fact]
         public void J2_LoginChecksItsFieldsAndTheServersAnswers()
         {
             Launch();
