@@ -11,9 +11,10 @@ namespace TalroRen.Views.Login
     {
         /// <summary>
         /// Seconds a whole login (init, parameters, info and deliveries) may take before the
-        /// watchdog marks it as timed out.
+        /// watchdog marks it as timed out. STDJson cuts each of the four requests at 5 s, so the
+        /// limit stays below 20 s, or a slow server that still answers could never reach it.
         /// </summary>
-        const int LoginTimeoutSeconds = 20;
+        const int LoginTimeoutSeconds = 10;
 
         public Page_viewModel viewModel;
 

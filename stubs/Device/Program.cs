@@ -60,10 +60,11 @@ namespace TalroRen.Device
                     Phone.Tap(argument);
                     break;
                 case "type":
-                    var equals = argument.IndexOf(" = ", StringComparison.Ordinal);
+                    // The line is trimmed, so "type FIELD =" with nothing after it empties the field.
+                    var equals = (argument + " ").IndexOf(" = ", StringComparison.Ordinal);
                     if (equals < 0)
                         throw new InvalidOperationException("type FIELD = VALUE");
-                    Phone.Type(argument.Substring(0, equals).Trim(), argument.Substring(equals + 3));
+                    Phone.Type(argument.Substring(0, equals).Trim(), argument.Substring(Math.Min(equals + 3, argument.Length)));
                     break;
                 case "submit":
                     Phone.Submit(argument);

@@ -2,9 +2,10 @@
 // (api/talroren/api.php) and the store page the app reads its latest version from.
 //
 // Usage: Server [PORT] [--port N] [--data FILE] [--ftp-host HOST] [--ftp-port N] [--ftp-user USER]
-//               [--ftp-password PASS] [--ftp-path PATH] [--store-version VERSION]
+//               [--ftp-password PASS] [--ftp-path PATH] [--store-version VERSION] [--delay SECONDS]
 // It listens on 127.0.0.1 only (default port 5080) and reads data.json beside the program unless
-// --data names another file. Results received are kept in memory while it runs.
+// --data names another file; --delay makes it answer each API request that many seconds late, as
+// a slow connection does. Results received are kept in memory while it runs.
 
 using System.Globalization;
 using System.Text.Json;
@@ -15,6 +16,7 @@ int port = 5080;
 string dataPath = Path.Combine(AppContext.BaseDirectory, "data.json");
 string ftpHost = null, ftpUser = null, ftpPassword = null, ftpPath = null, storeVersion = null;
 int? ftpPort = null;
+double delay = 0;
 
 for (int i = 0; i < args.Length; i++)
 {
@@ -32,6 +34,7 @@ for (int i = 0; i < args.Length; i++)
             case "--ftp-password": ftpPassword = Next(); break;
             case "--ftp-path": ftpPath = Next(); break;
             case "--store-version": storeVersion = Next(); break;
+            case "--delay": delay = double.Parse(Next(), CultureInfo.InvariantCulture); break;
             default:
                 if (i == 0 && int.TryParse(a, NumberStyles.None, CultureInfo.InvariantCulture, out int p)) { port = p; break; }
                 throw new ArgumentException("unknown argument " + a);
@@ -40,7 +43,7 @@ for (int i = 0; i < args.Length; i++)
     catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException)
     {
         Console.Error.WriteLine(e.Message);
-        Console.Error.WriteLine("usage: Server [PORT] [--port N] [--data FILE] [--ftp-host HOST] [--ftp-port N] [--ftp-user USER] [--ftp-password PASS] [--ftp-path PATH] [--store-version VERSION]");
+        Console.Error.WriteLine("usage: Server [PORT] [--port N] [--data FILE] [--ftp-host HOST] [--ftp-port N] [--ftp-user USER] [--ftp-password PASS] [--ftp-path PATH] [--store-version VERSION] [--delay SECONDS]");
         return 2;
     }
 }
@@ -62,6 +65,7 @@ var app = builder.Build();
 
 app.MapPost("/api/talroren/api.php", async (HttpRequest request) =>
 {
+    await Task.Delay(TimeSpan.FromSeconds(delay));
     Package package;
     try
     {

@@ -124,5 +124,53 @@ namespace TalroRen.Tests
             Phone.End();
             Assert.Empty(errors);
         }
+
+        /// <summary>
+        /// A company server of the test's own, with a fresh store of results (and the given
+        /// options), which the app reaches in place of the shared one until it is disposed.
+        /// </summary>
+        protected sealed class OwnServer : IDisposable
+        {
+            readonly Process process;
+            readonly string api = Environment.GetEnvironmentVariable("TALROREN_API_URL");
+            readonly string store = Environment.GetEnvironmentVariable("TALROREN_STORE_URL");
+            readonly string url;
+
+            public OwnServer(Servers servers, string options = "")
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+                var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Server/bin", configuration, "net10.0/Server.dll"));
+                using var listening = new ManualResetEventSlim();
+                process = new Process { StartInfo = new ProcessStartInfo("dotnet", $"{dll} {port} --ftp-port {servers.FtpPort} {options}") { RedirectStandardOutput = true } };
+                process.OutputDataReceived += (s, e) => { if (e.Data?.Contains("Now listening on") == true) listening.Set(); };
+                process.Start();
+                process.BeginOutputReadLine();
+                Assert.True(listening.Wait(TimeSpan.FromSeconds(30)), "the server did not start");
+                url = $"http://127.0.0.1:{port}/";
+                Environment.SetEnvironmentVariable("TALROREN_API_URL", url);
+                Environment.SetEnvironmentVariable("TALROREN_STORE_URL", url + "store/apps/details?id=");
+            }
+
+            /// <summary>Sends the server outcome 1/11 for these documents of a B100 client, as the app does.</summary>
+            public void Post(string client, params string[] documents)
+            {
+                var results = documents.Select(d => $"{{\"deliveryid\":\"{client}\",\"documentid\":\"{d}\",\"date\":\"20250310\",\"time\":\"120000\",\"resultsDefid\":\"1\",\"resultsDef2id\":\"11\"}}");
+                var package = $"{{\"token\":\"\",\"idUser\":1001,\"action\":\"sendResults\",\"idDeliveries\":\"B100\",\"results\":[{string.Join(",", results)}]}}";
+                using var http = new HttpClient();
+                var reply = http.PostAsync(url + "api/talroren/api.php", new FormUrlEncodedContent(new Dictionary<string, string> { ["fromDevice"] = package })).Result;
+                Assert.Contains("\"OK\"", reply.Content.ReadAsStringAsync().Result);
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("TALROREN_API_URL", api);
+                Environment.SetEnvironmentVariable("TALROREN_STORE_URL", store);
+                try { process.Kill(true); process.WaitForExit(); } catch (InvalidOperationException) { }
+            }
+        }
     }
 }

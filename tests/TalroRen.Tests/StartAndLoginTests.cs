@@ -85,20 +85,28 @@ namespace TalroRen.Tests
             var api = Environment.GetEnvironmentVariable("TALROREN_API_URL");
             try
             {
+                // A server that does not answer: the request is cut before the login's limit.
                 Environment.SetEnvironmentVariable("TALROREN_API_URL", $"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/");
                 Launch();
                 Phone.Type("Codice tessera", "1001");
                 Phone.Type("Codice borderaux", "B100");
                 Phone.Tap("Login");
-                Phone.Elapse(TimeSpan.FromSeconds(20));
-                See("Connessione lenta");
+                See("Impossibile contattare il server");
                 Phone.Answer(true);
-                Assert.StartsWith("Loginpage", Phone.Screen());
             }
             finally
             {
                 Environment.SetEnvironmentVariable("TALROREN_API_URL", api);
                 silent.Stop();
+            }
+
+            // A server that answers each request late, yet within its cut: four of them run past the limit.
+            using (new OwnServer(Servers, "--delay 4"))
+            {
+                Phone.Tap("Login");
+                See("Connessione lenta");
+                Phone.Answer(true);
+                Assert.StartsWith("Loginpage", Phone.Screen());
             }
         }
     }
