@@ -73,7 +73,9 @@ namespace TalroRen
          {
              // Stops analysis while the confirmation dialog is open, so further frames cannot fire
              // more results and stack dialogs; every branch that keeps the page open sets it back
-             // to true.
+             // to true. A result of a frame queued before that, or after the scanner was
+             // removed, is dropped.
+             if (zxing == null || !zxing.IsAnalyzing) return;
              zxing.IsAnalyzing = false;
              
              if (await Application.Current.MainPage.DisplayAlert("Scansione", "Tessera acquisita, procedi?\n"+result.Text, "Procedi", "Ripeti lettura"))
@@ -85,9 +87,9 @@ namespace TalroRen
                  }
                  else
                  {
-                    // The round trip through Int64 removes leading zeros, e.g. "000123" is written
-                    // as "123". A numeric string above Int64.MaxValue throws here.
-                    Int64 tessera = Convert.ToInt64(result.Text);
+                    // The round trip through a number removes leading zeros, e.g. "000123" is
+                    // written as "123", whatever the number of digits.
+                    System.Numerics.BigInteger tessera = System.Numerics.BigInteger.Parse(result.Text);
                     ent.Text = tessera.ToString();
                     // The scanner and overlay are taken out of the layout before popping; the
                     // nulls then make the tap handler's check skip AutoFocus on a view that has

@@ -80,6 +80,9 @@ namespace TalroRen {
         private async void takePicture() {
 
             if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported) {
+                // A retake has already deleted the old photo, so it is no longer recorded.
+                viewModel.StackLayout_foto_IsVisible = false;
+                viewModel.foto = null;
                 await DisplayAlert("Errore", "Impossibile avviare la fotocamera", "OK");
                 return;
             }

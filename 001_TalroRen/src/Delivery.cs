@@ -86,10 +86,10 @@ namespace TalroRen
         {
             get
             {
-                // date is expected as yyyyMMdd. If parsing fails, parsedDate stays
+                // date is expected as yyyyMMdd. If it is missing or parsing fails, parsedDate stays
                 // DateTime.MinValue and shows as 01/01/0001. The escaped slashes keep "/" whatever
                 // the culture's separator.
-                DateTime.TryParseExact(date.ToString(), "yyyyMMdd", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime parsedDate);
+                DateTime.TryParseExact(date, "yyyyMMdd", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime parsedDate);
                 return "Data:  " + parsedDate.ToString("dd\\/MM\\/yyyy");
             }
         }

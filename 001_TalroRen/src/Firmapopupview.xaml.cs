@@ -71,10 +71,12 @@ namespace TalroRen
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Stream stream = await thisPad.GetImageStreamAsync(SignaturePad.Forms.SignatureImageFormat.Png);
-                MemoryStream ms = new MemoryStream();
-                stream.CopyTo(ms);
-                viewModel.signature = Convert.ToBase64String(ms.ToArray());
+                using (Stream stream = await thisPad.GetImageStreamAsync(SignaturePad.Forms.SignatureImageFormat.Png))
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    stream.CopyTo(ms);
+                    viewModel.signature = Convert.ToBase64String(ms.ToArray());
+                }
             }
             else
             {
@@ -94,12 +96,12 @@ namespace TalroRen
             string filename = "";
 
             // Only deliveries not yet marked esitato go into the name, joined by dots; the first
-            // document's id takes no dot.
+            // id taken has no dot.
             foreach (DDT ddt in viewModel.cliente.document)
             {
                 if (!ddt.esitato)
                 {
-                    if (ddt.id == viewModel.cliente.document[0].id)
+                    if (filename == "")
                         filename += ddt.id;
                     else
                         filename += "." + ddt.id;

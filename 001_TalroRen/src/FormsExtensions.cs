@@ -37,18 +37,19 @@ namespace TalroRen
         }
 
         /// <summary>
-        /// Same rule as PushSingleAsync, but a push goes onto the modal stack.
+        /// Same rule as PushSingleAsync, on the modal stack: the push goes there, and so does the
+        /// check of its top page.
         /// </summary>
         public static async Task PushModalSingleAsync(this INavigation nav, Page page)
         {
-            if (nav.NavigationStack.Count > 0)
+            if (nav.ModalStack.Count > 0)
             {
-                Type currentScreen = nav.NavigationStack[nav.NavigationStack.Count - 1].GetType();
+                Type currentScreen = nav.ModalStack[nav.ModalStack.Count - 1].GetType();
                 Type currentPage = page.GetType();
 
                 if (currentScreen == typeof(NavigationPage))
                 {
-                    currentScreen = ((NavigationPage)nav.NavigationStack[nav.NavigationStack.Count - 1]).RootPage?.GetType();
+                    currentScreen = ((NavigationPage)nav.ModalStack[nav.ModalStack.Count - 1]).RootPage?.GetType();
                 }
                 if (currentPage == typeof(NavigationPage))
                 {

@@ -59,7 +59,7 @@ namespace TalroRen
             // tapGestureRecognizer consegne
             tapCount = 0;
             // The pending list page is built once here and reused on each tap. If no delivery list
-            // exists yet, clientPage stays null.
+            // exists yet, clientPage stays null until a tile finds one.
             if (VELLENO.deliv != null)
             {
                 clientPage = new Clientpage();
@@ -85,7 +85,7 @@ namespace TalroRen
                     {
                         // The latch stays at 1 after a push; OnAppearing clears it when this page
                         // returns.
-                        await Navigation.PushAsync(clientPage);
+                        await Navigation.PushAsync(clientPage ?? (clientPage = new Clientpage()));
                     }
                     else
                     {
@@ -113,11 +113,11 @@ namespace TalroRen
                     consegne_stat_stacklayout.Opacity = .4;
                     consegne_stat_stacklayout.FadeTo(1);
                     // This check is looser than the one on the image tile: it does not test for a
-                    // non-empty delivery list, so it can push clientPage while that page is still
-                    // null.
+                    // non-empty delivery list. A list loaded after this page was built gets its
+                    // page here.
                     if (VELLENO.deliv != null)
                     {
-                        await Navigation.PushAsync(clientPage);
+                        await Navigation.PushAsync(clientPage ?? (clientPage = new Clientpage()));
                     }
                     else
                     {

@@ -161,8 +161,8 @@ namespace TalroRen
 
                 if (a == false)
                 {
-                    await this.Navigation.PopAsync();
                     await DisplayAlert("Attenzione", "Non ci sono elementi da visualizzare sulla mappa.", "OK");
+                    await this.Navigation.PopAsync();
                     return;
                 }
 

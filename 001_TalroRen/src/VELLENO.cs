@@ -366,7 +366,8 @@ namespace TalroRen
             {
                 if (Application.Current.Properties.ContainsKey("Borderaux"))
                 {
-                    return Convert.ToString(Application.Current.Properties["Borderaux"]);
+                    // A stored null (a cleared session) stays null, so borderauxSet is false.
+                    return Application.Current.Properties["Borderaux"]?.ToString();
                 }
                 return null;
             }

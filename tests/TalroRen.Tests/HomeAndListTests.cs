@@ -32,6 +32,20 @@ namespace TalroRen.Tests
             See("procedi? 002002");
             Phone.Tap("Procedi");
             See("entry: Codice tessera = 2002");
+
+            // Two frames read before the first result reaches the main thread ask once; a code too
+            // long for a login is still written, for the login to refuse.
+            Phone.Tap("barcode.png");
+            var page = Phone.TopPage;
+            Phone.Run(() =>
+            {
+                var scanner = ((AbsoluteLayout)page.FindByName("barcode_view")).Children.OfType<ZXing.Net.Mobile.Forms.ZXingScannerView>().First();
+                scanner.Show("0012345678901234567890");
+                scanner.Show("0012345678901234567890");
+            });
+            Phone.Tap("Procedi");
+            See("entry: Codice tessera = 12345678901234567890");
+            Assert.Null(Phone.Alert);
         }
 
         [Fact]

@@ -312,6 +312,11 @@ namespace TalroRen.Tests
             Assert.Equal(2, Push(() => new Infopage()));
             Assert.Equal(3, Push(() => new Loginpage()));
             Assert.IsType<Loginpage>(Phone.Run(() => nav.NavigationStack[2]));
+
+            // The modal push looks at the top of the modal stack.
+            for (int i = 0; i < 2; i++)
+                Assert.True(Phone.Run(() => nav.PushModalSingleAsync(new Infopage())).Wait(Timeout));
+            Assert.Equal(1, Phone.Run(() => nav.ModalStack.Count));
         }
     }
 }

@@ -107,6 +107,7 @@ namespace TalroRen.Tests
                 See("Connessione lenta");
                 Phone.Answer(true);
                 Assert.StartsWith("Loginpage", Phone.Screen());
+                Assert.False(Phone.Run(() => VELLENO.borderauxSet));
             }
         }
     }

@@ -149,13 +149,12 @@ namespace TalroRen.LIB.Web
 
         #region METODI WEB
 
-        public async Task<T> ProvaPost<T>()
+        public async Task<T> ProvaPost<T>(int idUser)
         {
             var result = new PostResult<T>();
 
-            // No user id is passed here, so idUser keeps its default of 0 and PreparePackage
-            // always returns null on this path.
-            var package = PreparePackage(action: "init");
+            // A user id that is not positive makes PreparePackage return null on this path.
+            var package = PreparePackage(idUser, action: "init");
             // Only the content is returned, so the caller sees default(T) and cannot tell which
             // outcome occurred.
             if (package == null) { result.esito = EsitiPost.InvalidParameters; return result.content; }
