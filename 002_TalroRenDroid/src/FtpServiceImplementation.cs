@@ -25,7 +25,7 @@ namespace TalroRen.Droid
                 {
                     server = "ftp://" + server;
                 }
-                var request = (FtpWebRequest)WebRequest.Create(string.IsNullOrEmpty(serverFolder) ? $"{server}/{fileName}" : $"{server}/{serverFolder}/{fileName}");
+                var request = (FtpWebRequest)WebRequest.Create(string.IsNullOrEmpty(serverFolder) ? $"{server}:{data.Port}/{fileName}" : $"{server}:{data.Port}/{serverFolder}/{fileName}");
 
                 request.Proxy = null;
                 request.Method = WebRequestMethods.Ftp.UploadFile;
@@ -33,9 +33,10 @@ namespace TalroRen.Droid
                 request.UseBinary = true;
                 request.UsePassive = true;
                 request.ContentLength = file.Length;
-                var requestStream = request.GetRequestStream();
-                requestStream.Write(file, 0, file.Length);
-                requestStream.Close();
+                using (var requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(file, 0, file.Length);
+                }
                 using (var response = (FtpWebResponse)await request.GetResponseAsync())
                 {
                     var code = response.StatusCode;

@@ -58,6 +58,12 @@ namespace TalroRen.Droid
                 }
             }
 
+            // A page that shows no version cannot tell of a newer one.
+            if (string.IsNullOrEmpty(latestVersion))
+            {
+                return true;
+            }
+
 
             // Equal or older counts as current, e.g. store "1.2.0" against installed "1.3.0" gives
             // true; "1.4" against "1.3" gives false.
@@ -103,17 +109,16 @@ namespace TalroRen.Droid
         /// </summary>
         async Task<bool> IMethods.SendFileViaFtp(string username, string password, byte[] file, string server, string serverFolder, string port, string fileName)
         {
-            Convert.ToInt32(port);
-
             return string.IsNullOrEmpty(await Task.Run(() =>
             {
                 try
                 {
+                    int portNumber = Convert.ToInt32(port);
                     if (!server.StartsWith("ftp://"))
                     {
                         server = "ftp://" + server;
                     }
-                    var request = (FtpWebRequest)WebRequest.Create($"{server}/{serverFolder}/{fileName}");
+                    var request = (FtpWebRequest)WebRequest.Create($"{server}:{portNumber}/{serverFolder}/{fileName}");
 
                     request.Proxy = null;
                     request.Method = WebRequestMethods.Ftp.UploadFile;
@@ -121,12 +126,14 @@ namespace TalroRen.Droid
                     request.UseBinary = true;
                     request.UsePassive = true;
                     request.ContentLength = file.Length;
-                    var requestStream = request.GetRequestStream();
-                    requestStream.Write(file, 0, file.Length);
-                    requestStream.Close();
-                    var response = (FtpWebResponse)request.GetResponse();
-
-                    return response.StatusDescription;
+                    using (var requestStream = request.GetRequestStream())
+                    {
+                        requestStream.Write(file, 0, file.Length);
+                    }
+                    using (var response = (FtpWebResponse)request.GetResponse())
+                    {
+                        return response.StatusDescription;
+                    }
                 }
                 catch (Exception)
                 {
@@ -248,6 +255,7 @@ namespace TalroRen.Droid
                 var bytes = new byte[16384];
 
                 int bytesRead;
+                using (oStream)
                 using (var ms = new MemoryStream())
                 {
                     // Read returns 0 only at end of stream, so the loop copies the file in 16 KB
@@ -259,8 +267,6 @@ namespace TalroRen.Droid
 
                     byBuffer = ms.ToArray();
                 }
-
-                oStream.Close();
 
                 return byBuffer;
             }

@@ -29,9 +29,9 @@ namespace TalroRen.Droid
         {
             base.OnElementPropertyChanged(sender, e);
 
-            // Only border colour, radius and width trigger a repaint; a change of
-            // CustomBackgroundColor alone does not.
-            if (e.PropertyName == MyButton.CustomBorderColorProperty.PropertyName
+            // Each of the custom properties Paint reads triggers a repaint.
+            if (e.PropertyName == MyButton.CustomBackgroundColorProperty.PropertyName
+                || e.PropertyName == MyButton.CustomBorderColorProperty.PropertyName
                 || e.PropertyName == MyButton.CustomBorderRadiusProperty.PropertyName
                 || e.PropertyName == MyButton.CustomBorderWidthProperty.PropertyName)
             {

@@ -35,14 +35,18 @@ namespace TalroRen.Droid
                 {
                     SetReturnType(entry);
                     
+                    // Added once per native control, which a reused renderer keeps; it acts on the
+                    // element the renderer shows at the time.
+                    if (e.OldElement == null)
                     Control.EditorAction += (object sender, global::Android.Widget.TextView.EditorActionEventArgs args) =>
                     {
+                        if (!(Element is MyEntry current)) return;
                         // Focus stays for Avanti so it can move to the following field; every other
                         // action drops focus. Completed fires in both cases.
-                        if (entry.ReturnType != ReturnType.Avanti)
-                            entry.Unfocus();
+                        if (current.ReturnType != ReturnType.Avanti)
+                            current.Unfocus();
 
-                        entry.InvokeCompleted();
+                        current.InvokeCompleted();
                     };
                 }
 

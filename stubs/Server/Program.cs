@@ -104,7 +104,7 @@ app.MapPost("/api/talroren/api.php", async (HttpRequest request) =>
             reply = new
             {
                 p.resultsDef, p.autoSync, p.tracking, p.deleteResults, p.mandatoryidDeliveries, p.GPSAccuracy, p.GPSTimeout,
-                FTPServer = f.host + ":" + f.port.ToString(CultureInfo.InvariantCulture),
+                FTPServer = f.host,
                 FTPPort = f.port.ToString(CultureInfo.InvariantCulture),
                 FTPuser = f.user,
                 FTPPassword = f.password,

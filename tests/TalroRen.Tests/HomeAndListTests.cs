@@ -299,6 +299,13 @@ namespace TalroRen.Tests
                 Phone.Tap("Sì");
                 Assert.Equal(new[] { "market://details?id=com.talroren.app" }, Phone.Opened);
             }
+
+            // A store page that shows no version tells of no newer one.
+            using (new OwnServer(Servers, "--store-version \"\""))
+            {
+                var current = Phone.Run(() => DependencyService.Get<IMethods>().IsUsingLastVersion());
+                Assert.True(current.Wait(Timeout) && current.Result);
+            }
         }
 
         [Fact]

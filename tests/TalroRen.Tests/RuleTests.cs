@@ -224,7 +224,7 @@ namespace TalroRen.Tests
         {
             Phone.Run(() => VELLENO.param = new Parameters
             {
-                FTPServer = "127.0.0.1:" + port, FTPPort = port.ToString(), FTPuser = Servers.FtpUser, FTPPassword = password, FTPPath = ""
+                FTPServer = "127.0.0.1", FTPPort = port.ToString(), FTPuser = Servers.FtpUser, FTPPassword = password, FTPPath = ""
             });
         }
 
