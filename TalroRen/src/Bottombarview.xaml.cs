@@ -588,7 +588,7 @@ namespace TalroRen
         }
         /// <summary>
         /// Pending outcomes, photo paths and signatures are sent before the session state is
-        /// cleared. The send reads the user id and borderaux from IMS, so it has to finish first.
+        /// cleared. The send reads the user id and borderaux from VELLENO, so it has to finish first.
         /// If all three collections are null or empty, nothing is sent.
         /// </summary>
         private async Task Logout()
@@ -597,7 +597,7 @@ namespace TalroRen
             if ((VELLENO.package != null && VELLENO.package.Count > 0) || (VELLENO.pathList != null && VELLENO.pathList.Count > 0) || (VELLENO.signatureList != null && VELLENO.signatureList.Count > 0))
                 await VELLENO.SendEsitiAndPictures(VELLENO.iduser_loginValidation, VELLENO.borderaux_loginValidation, true);
             // These fields are cleared only after the send has completed, because
-            // IMS.SendEsitiAndPictures uses the login values.
+            // VELLENO.SendEsitiAndPictures uses the login values.
             VELLENO.IMSWEB = null;
             VELLENO.init = null;
             VELLENO.param = null;

@@ -60,7 +60,7 @@ namespace TalroRen {
                 });
 
                 // With no stored photo the camera opens immediately. Otherwise the saved file
-                // under IMS.Folder is shown.
+                // under VELLENO.Folder is shown.
                 if (viewModel.foto == null) { takePicture(); } else { getPicture(System.IO.Path.Combine(VELLENO.Folder, viewModel.foto)); }
             } else {
                 // Opened with only a path, the page is view-only: new and delete buttons are

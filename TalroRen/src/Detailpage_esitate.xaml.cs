@@ -20,7 +20,7 @@ namespace TalroRen
         {
             InitializeComponent();
 
-            // This is set before the Bottombarview is built, because that view reads IMS.curPage.
+            // This is set before the Bottombarview is built, because that view reads VELLENO.curPage.
             VELLENO.curPage = VELLENO.Page.DetailDDT_esitati;
 
             selectedDDT = selectedDdt;

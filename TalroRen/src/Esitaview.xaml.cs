@@ -65,7 +65,7 @@ namespace TalroRen
                 {
                     esita_stacklayout.Opacity = 0.4;
                     esita_stacklayout.FadeTo(1, 250);
-                    // The outcome, photo and note screens share IMS.package_temp, so it is created
+                    // The outcome, photo and note screens share VELLENO.package_temp, so it is created
                     // on first use and kept across taps.
                     if (VELLENO.package_temp == null)
                     {
@@ -125,7 +125,7 @@ namespace TalroRen
                     note_stacklayout.Opacity = 0.4;
                     note_stacklayout.FadeTo(1, 250);
                     // The shared popup slot is overwritten on each tap, so only the most recent
-                    // note or signature popup is held in IMS.popup.
+                    // note or signature popup is held in VELLENO.popup.
                     VELLENO.popup = null;
                     VELLENO.popup = new Notepopupview(viewModel);
                     await Navigation.PushPopupAsync(VELLENO.popup);

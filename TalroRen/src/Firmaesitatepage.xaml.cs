@@ -10,7 +10,7 @@ namespace TalroRen
     public partial class Firmaesitatepage : ContentPage
     {
         /// <summary>
-        /// Shows a saved signature image, read by file name from IMS.Folder, under the app's top
+        /// Shows a saved signature image, read by file name from VELLENO.Folder, under the app's top
         /// bar.
         /// </summary>
         public Firmaesitatepage(string sourceFile)

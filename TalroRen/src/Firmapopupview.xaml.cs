@@ -81,7 +81,7 @@ namespace TalroRen
             else
             {
                 // Outside iOS the stream is cast straight to MemoryStream and the PNG is also
-                // written to IMS.Folder; on iOS it is only kept as base64.
+                // written to VELLENO.Folder; on iOS it is only kept as base64.
                 MemoryStream stream = (MemoryStream)await thisPad.GetImageStreamAsync(SignaturePad.Forms.SignatureImageFormat.Png);
                 viewModel.signature = Convert.ToBase64String(stream.ToArray());
 

@@ -33,7 +33,7 @@ namespace TalroRen
             viewModel = new Homepage_viewModel();
 
             // Published globally before countTotals runs, because countTotals writes into
-            // IMS.home_viewModel, not into the local variable.
+            // VELLENO.home_viewModel, not into the local variable.
             VELLENO.home_viewModel = viewModel;
             if (VELLENO.deliv != null && VELLENO.deliv.delivery != null && VELLENO.deliv.delivery.Count > 0)
             {

@@ -10,11 +10,11 @@ namespace TalroRen
         public Infopage ()
 		{
             InitializeComponent();
-            // Set before the bottom bar is built, because the bar receives IMS.curPage and would
+            // Set before the bottom bar is built, because the bar receives VELLENO.curPage and would
             // otherwise get the previous page.
             VELLENO.curPage = VELLENO.Page.Info;
 
-            // IMS.init may be null before login data exists, which counts as not logged in.
+            // VELLENO.init may be null before login data exists, which counts as not logged in.
             if (VELLENO.init != null && VELLENO.init.login == "valid")
             {
                 Topbarview topbar = new Topbarview();
@@ -33,7 +33,7 @@ namespace TalroRen
             Bottombarview bottombar = new Bottombarview(VELLENO.curPage, null);
             bottom_bar.Children.Add(bottombar);
 
-            // Support_Clicked calls IMS.IMSLIB, so it is created here if no earlier page has done
+            // Support_Clicked calls VELLENO.IMSLIB, so it is created here if no earlier page has done
             // so.
             if (VELLENO.IMSLIB == null) VELLENO.IMSLIB = new TalroRenLib();
             version.Text = "Versione: 1.0.6";

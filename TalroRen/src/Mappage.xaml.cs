@@ -17,7 +17,7 @@ namespace TalroRen
         private CustomMap map = null;
         /// <summary>
         /// When both arguments are passed, the list wins and the single stop is ignored. When
-        /// neither is passed, every delivery in IMS.deliv.delivery is shown.
+        /// neither is passed, every delivery in VELLENO.deliv.delivery is shown.
         /// </summary>
         public Mappage(List<Deliveries> many = null, Deliveries one = null)
         {
@@ -33,7 +33,7 @@ namespace TalroRen
 
             //GESTIONE DELLE VARIE POSIZIONI DA PASSARE ALLA MAPPA
             ListTutte = VELLENO.deliv.delivery;
-            // ListTutte holds the same list object as IMS.deliv.delivery. The filters therefore
+            // ListTutte holds the same list object as VELLENO.deliv.delivery. The filters therefore
             // read its current contents each time they run.
             ListMany = many;
             OnlyOne = one;
