@@ -29,7 +29,7 @@ namespace TalroRen.Droid
             if (Control != null && initial)
             {
                 originalBackground = Control.Background;
-                initial = false;;
+                initial = false;
             }
             if (e.NewElement != null)
             {

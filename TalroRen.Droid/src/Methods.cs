@@ -67,7 +67,7 @@ namespace TalroRen.Droid
 
             // Equal or older counts as current, e.g. store "1.2.0" against installed "1.3.0" gives
             // true; "1.4" against "1.3" gives false.
-            return Version.Parse(latestVersion).CompareTo(Version.Parse(_versionName)) <= 0 ? true : false;
+            return Version.Parse(latestVersion).CompareTo(Version.Parse(_versionName)) <= 0;
         }
 
         /// <summary>
@@ -75,9 +75,7 @@ namespace TalroRen.Droid
         /// </summary>
         Task IMethods.CheckOnStore()
         {
-            var packageName = _packageName;
-
-            var storeIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + packageName));
+            var storeIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + _packageName));
 
             // The intent is limited to the Play Store app; the NewTask flag is needed because it
             // starts from the application context, not an activity.
@@ -109,7 +107,7 @@ namespace TalroRen.Droid
         /// </summary>
         async Task<bool> IMethods.SendFileViaFtp(string username, string password, byte[] file, string server, string serverFolder, string port, string fileName)
         {
-            return string.IsNullOrEmpty(await Task.Run(() =>
+            return !string.IsNullOrEmpty(await Task.Run(() =>
             {
                 try
                 {
@@ -141,7 +139,7 @@ namespace TalroRen.Droid
                 }
 
 
-            })) ? false : true;
+            }));
         }
 
         /// <summary>
@@ -241,8 +239,6 @@ namespace TalroRen.Droid
             {
                 Stream oStream = null;
 
-                var byBuffer = new byte[16384];
-
                 if (string.IsNullOrEmpty(folder))
                 {
                     oStream = System.IO.File.Open(filePath, FileMode.Open);
@@ -265,10 +261,8 @@ namespace TalroRen.Droid
                         ms.Write(bytes, 0, bytesRead);
                     }
 
-                    byBuffer = ms.ToArray();
+                    return ms.ToArray();
                 }
-
-                return byBuffer;
             }
             catch
             {

@@ -223,9 +223,9 @@ namespace TalroRen
         {
 
             // For getting Color in code behind or handler
-            this.Resources["blueColor"] = (object)"#FF4167e1";
-            this.Resources["grayColor"] = (object)"#FFc8c8c8";
-            this.Resources["lightGrayColor"] = (object)"#CCd3d3d3";
+            this.Resources["blueColor"] = "#FF4167e1";
+            this.Resources["grayColor"] = "#FFc8c8c8";
+            this.Resources["lightGrayColor"] = "#CCd3d3d3";
         }
     }
     

@@ -134,7 +134,7 @@ namespace TalroRen {
                     viewModel.foto =  DependencyService.Get<IMethods>().GetNameFromPath(file.Path);
                     // The factory opens the stream before disposing the MediaFile, so the returned
                     // stream stays readable while the file handle is released.
-                    mainPic.Source = (ImageSource)ImageSource.FromStream(() => {
+                    mainPic.Source = ImageSource.FromStream(() => {
                         var stream = file.GetStream();
                         file.Dispose();
                         return stream;

@@ -213,7 +213,7 @@ namespace TalroRen
                     // ora must be HHmmss, so "093005" shows as 09:30:05. Any missing or malformed
                     // part returns null instead of throwing.
                     var tempo = DateTime.ParseExact(data + " " + ora, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture);
-                    return tempo.ToString("dd/MM/yyyy HH:mm:ss"); ;
+                    return tempo.ToString("dd/MM/yyyy HH:mm:ss");
                 }
                 catch
                 {

@@ -95,7 +95,7 @@ namespace TalroRen
                                              }
                                          }),
                                          NumberOfTapsRequired = 1
-                                     }); ;
+                                     });
             client_info.BindingContext = Cliente;
             Details.BindingContext = selectedDDT;
         

@@ -146,8 +146,7 @@ namespace TalroRen
             tapCount = 0;
 
             //resetta programma degli esitati
-            var obj = bottom_bar.Children[0] as Bottombarview;
-            obj.ResetWhenAppearing();
+            (bottom_bar.Children[0] as Bottombarview).ResetWhenAppearing();
         }
 
     }

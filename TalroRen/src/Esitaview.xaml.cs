@@ -112,8 +112,7 @@ namespace TalroRen
                         VELLENO.package_temp = new Esito();
                     }
 
-                    var cFoto = new Camerapage(viewModel, null);
-                    await Navigation.PushAsync(cFoto);
+                    await Navigation.PushAsync(new Camerapage(viewModel, null));
                 }),
                 NumberOfTapsRequired = 1
             });
@@ -126,7 +125,6 @@ namespace TalroRen
                     note_stacklayout.FadeTo(1, 250);
                     // The shared popup slot is overwritten on each tap, so only the most recent
                     // note or signature popup is held in VELLENO.popup.
-                    VELLENO.popup = null;
                     VELLENO.popup = new Notepopupview(viewModel);
                     await Navigation.PushPopupAsync(VELLENO.popup);
                 }),
@@ -139,7 +137,6 @@ namespace TalroRen
                 {
                     firma_stacklayout.Opacity = 0.4;
                     firma_stacklayout.FadeTo(1, 250);
-                    VELLENO.popup = null;
                     VELLENO.popup = new Firmapopupview(viewModel);
                     await Navigation.PushPopupAsync(VELLENO.popup);
                 }),
@@ -272,8 +269,6 @@ namespace TalroRen
         /// </summary>
         public void Reset()
         {
-            viewModel = null;
-
             viewModel = new Esitaview_viewModel();
             BindingContext = viewModel;
 
@@ -467,7 +462,7 @@ namespace TalroRen
 
             // Picture upload runs separately and is not awaited, so posting results does not wait
             // for photos.
-            Task connectiontimer = Task.Factory.StartNew(async () => await VELLENO.SendPictures());
+            Task.Factory.StartNew(async () => await VELLENO.SendPictures());
 
             await VELLENO.PreparePackagePost(VELLENO.IdUser, VELLENO.infoDeliv.info[0].idDeliveries, "sendResults", VELLENO.package);
 

@@ -721,7 +721,6 @@ namespace TalroRen
             if (newDeliv == null) { return false; }
 
             bool listsChecked = IMSLIB.checkListe(deliv, newDeliv);
-            newDeliv = null;
             SerializeObject(deliv, "deliv");
 
             return listsChecked;

@@ -45,7 +45,6 @@ namespace TalroRen.LIB.Web
 
             // This is reached only when every existing file was sent, so the pending list is
             // cleared and reset to an empty list rather than left null.
-            VELLENO.pathList = null;
             VELLENO.pathListSerialized = null;
             VELLENO.pathList = new List<string>();
             return true;

@@ -70,8 +70,7 @@ namespace TalroRen.LIB.Web
                 { className, serializedObj }
             };
 
-            var content = new FormUrlEncodedContent(values);
-            return (content);
+            return new FormUrlEncodedContent(values);
         }
 
         public async Task<T> CheckAndDeserialize<T>(HttpResponseMessage response)
@@ -84,8 +83,7 @@ namespace TalroRen.LIB.Web
                 // shorter response throws and gives default(T).
                 jsonResult = jsonResult.Remove(0, 14);
 
-                var Obj = JsonConvert.DeserializeObject<T>(jsonResult.Remove(jsonResult.Length - 1));
-                return Obj;
+                return JsonConvert.DeserializeObject<T>(jsonResult.Remove(jsonResult.Length - 1));
             }
             catch (Exception)
             {
