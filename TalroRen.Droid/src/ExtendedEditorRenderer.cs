@@ -33,18 +33,18 @@ namespace TalroRen.Droid
             }
             if (e.NewElement != null)
             {
-                var entryView = (ExtendedEditor)Element;
+                var editor = (ExtendedEditor)Element;
 
-                if (entryView.HasRoundedCorner)
+                if (editor.HasRoundedCorner)
                 {
-                    ApplyBorder(entryView.CornerRadius);
+                    ApplyBorder(editor.CornerRadius);
                 }
 
                 // With no placeholder, the hint and its colour keep their native defaults.
-                if (!string.IsNullOrEmpty(entryView.Placeholder))
+                if (!string.IsNullOrEmpty(editor.Placeholder))
                 {
-                    Control.Hint = entryView.Placeholder;
-                    Control.SetHintTextColor(entryView.PlaceholderColor.ToAndroid());
+                    Control.Hint = editor.Placeholder;
+                    Control.SetHintTextColor(editor.PlaceholderColor.ToAndroid());
                 }
             }
         }
@@ -53,21 +53,21 @@ namespace TalroRen.Droid
         {
             base.OnElementPropertyChanged(sender, e);
 
-            var entry = (ExtendedEditor)Element;
+            var editor = (ExtendedEditor)Element;
 
             if (ExtendedEditor.PlaceholderProperty.PropertyName == e.PropertyName)
             {
-                Control.Hint = entry.Placeholder;
+                Control.Hint = editor.Placeholder;
             }
             else if (ExtendedEditor.PlaceholderColorProperty.PropertyName == e.PropertyName)
             {
-                Control.SetHintTextColor(entry.PlaceholderColor.ToAndroid());
+                Control.SetHintTextColor(editor.PlaceholderColor.ToAndroid());
             }
             else if (ExtendedEditor.HasRoundedCornerProperty.PropertyName == e.PropertyName)
             {
-                if (entry.HasRoundedCorner)
+                if (editor.HasRoundedCorner)
                 {
-                    ApplyBorder(entry.CornerRadius);
+                    ApplyBorder(editor.CornerRadius);
                 }
                 else
                 {

@@ -28,9 +28,9 @@ namespace TalroRen.Droid
         {
             string latestVersion = string.Empty;
 
-            string SUPPORTED_URL = (Environment.GetEnvironmentVariable("TALROREN_STORE_URL") ?? "https://play.google.com/store/apps/details?id=") + _packageName;
+            string storeUrl = (Environment.GetEnvironmentVariable("TALROREN_STORE_URL") ?? "https://play.google.com/store/apps/details?id=") + _packageName;
 
-            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, SUPPORTED_URL))
+            using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, storeUrl))
             {
                 using (HttpClientHandler handler = new HttpClientHandler())
                 {

@@ -19,10 +19,10 @@ namespace TalroRen.Droid
         {
             base.OnElementChanged(e);
 
-            MyButton gradientContentView = (MyButton)Element;
-            if (gradientContentView == null) return;
+            MyButton button = (MyButton)Element;
+            if (button == null) return;
 
-            Paint(gradientContentView);
+            Paint(button);
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -104,11 +104,11 @@ namespace TalroRen {
                 }
             }
             DateTime dt = DateTime.Now;
-            string foto = dt.ToString("HHmmss");
+            string time = dt.ToString("HHmmss");
             string date = dt.ToString("yyyyMMdd");
             // Final form is ids_yyyyMMdd_HHmmss, e.g. "12.15_yyyyMMdd_HHmmss", so two shots of the
             // same documents differ by time.
-            name = name + "_" + date + "_" + foto;
+            name = name + "_" + date + "_" + time;
             // Shown before capture; the cancel and exception paths set it back to false.
             viewModel.StackLayout_foto_IsVisible = true;
 

@@ -17,7 +17,7 @@ namespace TalroRen
 
         
         
-        public Detailpage(DDT selectedDdt, Deliveries clienti)
+        public Detailpage(DDT selectedDdt, Deliveries cliente)
         {
             InitializeComponent();
 
@@ -30,7 +30,7 @@ namespace TalroRen
             BindingContext = viewModel;
 
             selectedDDT = selectedDdt;
-            Cliente = clienti;
+            Cliente = cliente;
 
 
             viewModel.currDelivery = Cliente;
@@ -38,19 +38,19 @@ namespace TalroRen
             viewModel.bottom_bar_stackLayout = bottom_bar;
 
             //TOPBAR-------------------------
-            Topbarview Topbar = new Topbarview();
-            Topbar.HorizontalOptions = LayoutOptions.FillAndExpand;
+            Topbarview topbar = new Topbarview();
+            topbar.HorizontalOptions = LayoutOptions.FillAndExpand;
 
             //TOPBAR-------------------------------
-            Statusiconview statticonview = new Statusiconview(VELLENO.statusicon_viewModel);
-            statticonview.HorizontalOptions = LayoutOptions.EndAndExpand;
-            mainTop.Children.Add(Topbar);
-            mainTop.Children.Add(statticonview);
+            Statusiconview statusicon = new Statusiconview(VELLENO.statusicon_viewModel);
+            statusicon.HorizontalOptions = LayoutOptions.EndAndExpand;
+            mainTop.Children.Add(topbar);
+            mainTop.Children.Add(statusicon);
 
             //BOTTOM BAR BUTTONS
 
-            Esitaview Esitatutte = new Esitaview(clienti, null, viewModel);
-            bottom_bar.Children.Add(Esitatutte);
+            Esitaview esitaview = new Esitaview(cliente, null, viewModel);
+            bottom_bar.Children.Add(esitaview);
 
             Bottombarview bottom_bar_view = new Bottombarview(VELLENO.curPage, viewModel);
 
@@ -58,14 +58,14 @@ namespace TalroRen
 
             // Existing gestures are cleared so the back tap runs only the save-or-discard check
             // below.
-            Topbar.back_p.GestureRecognizers.Clear();
-            Topbar.back_p.GestureRecognizers.Add(new TapGestureRecognizer
+            topbar.back_p.GestureRecognizers.Clear();
+            topbar.back_p.GestureRecognizers.Add(new TapGestureRecognizer
                                      {
                                          Command = new Command(async () =>
                                          {
-                                             Topbar.back_p.Opacity = 0.4;
-                                             Topbar.back_p.FadeTo(1, 250);
-                                             if (Esitatutte.viewModel.StackLayout_esito_IsVisible || Esitatutte.viewModel.StackLayout_foto_IsVisible || Esitatutte.viewModel.StackLayout_note_IsVisible)
+                                             topbar.back_p.Opacity = 0.4;
+                                             topbar.back_p.FadeTo(1, 250);
+                                             if (esitaview.viewModel.StackLayout_esito_IsVisible || esitaview.viewModel.StackLayout_foto_IsVisible || esitaview.viewModel.StackLayout_note_IsVisible)
                                              {
                                                  // Disabling the page blocks further taps while the
                                                  // alert is open; it is enabled again after save or
@@ -77,7 +77,7 @@ namespace TalroRen
                                                  // leave without saving.
                                                  if (await DisplayAlert("Attenzione", "Uscire senza salvare? I dati inseriti verranno cancellati", "Salva", "Esci"))
                                                  {
-                                                     Esitatutte.Salva();
+                                                     esitaview.Salva();
                                                  }
                                                  else
                                                  {

@@ -16,7 +16,7 @@ namespace TalroRen
         Deliveries Cliente;
         int tapCount;
 
-        public Detailpage_esitate(DDT selectedDdt, Deliveries clienti)
+        public Detailpage_esitate(DDT selectedDdt, Deliveries cliente)
         {
             InitializeComponent();
 
@@ -24,7 +24,7 @@ namespace TalroRen
             VELLENO.curPage = VELLENO.Page.DetailDDT_esitati;
 
             selectedDDT = selectedDdt;
-            Cliente = clienti;
+            Cliente = cliente;
             tapCount = 0;
 
             client_info.BindingContext = Cliente;
@@ -115,15 +115,15 @@ namespace TalroRen
         async void CheckPermissionStorage()
         {
             bool showAlert = false;
-            var PermissionStatus = await VELLENO.CheckPermission(new Xamarin.Essentials.Permissions.StorageRead());
-            if (!PermissionStatus) showAlert = true;
+            var granted = await VELLENO.CheckPermission(new Xamarin.Essentials.Permissions.StorageRead());
+            if (!granted) showAlert = true;
 
             // Write access is checked only when read access was granted, so the driver sees at
             // most one alert.
             if (!showAlert)
             {
-                PermissionStatus = await VELLENO.CheckPermission(new Xamarin.Essentials.Permissions.StorageWrite());
-                if (!PermissionStatus) showAlert = true;
+                granted = await VELLENO.CheckPermission(new Xamarin.Essentials.Permissions.StorageWrite());
+                if (!granted) showAlert = true;
             }
 
             if (showAlert)

@@ -24,14 +24,14 @@ namespace TalroRen
         /// stops seeing updates.
         /// </summary>
         public Esitaview_viewModel viewModel;
-        private Deliveries clients;
+        private Deliveries cliente;
         public Ddtpage_viewModel ddtpage_viewModel;
         public Detailpage_viewModel detailpage_viewModel;
         /// <summary>
         /// Exactly one of ddtviewmodel or detailviewmodel is expected: passing neither makes the
         /// detail branch dereference a null view model.
         /// </summary>
-        public Esitaview(Deliveries clienti,
+        public Esitaview(Deliveries cliente,
                          Ddtpage_viewModel ddtviewmodel = null,
                          Detailpage_viewModel detailviewmodel = null)
         {
@@ -39,9 +39,9 @@ namespace TalroRen
             viewModel = new Esitaview_viewModel();
             BindingContext = viewModel;
 
-            clients = clienti;
+            this.cliente = cliente;
 
-            viewModel.cliente = clients;
+            viewModel.cliente = cliente;
             // Without a DDT page the panel edits a single document, so only Salva is shown; with
             // one it covers the whole stop, so Firma and Invia are shown and Salva is hidden.
             if(ddtviewmodel == null)
@@ -179,7 +179,7 @@ namespace TalroRen
 
                     // The outcome requirement is waived when at least one document is saved but
                     // not yet sent, since those carry their own outcome.
-                    if (!CheckSalvati(clients))
+                    if (!CheckSalvati(cliente))
                     {
                         if (viewModel.idEsito == null || viewModel.idSottoesito == null)
                         {
@@ -272,7 +272,7 @@ namespace TalroRen
             viewModel = new Esitaview_viewModel();
             BindingContext = viewModel;
 
-            viewModel.cliente = clients;
+            viewModel.cliente = cliente;
             if (ddtpage_viewModel == null)
             {
                 viewModel.idDDT = detailpage_viewModel.documento.id;
@@ -290,11 +290,11 @@ namespace TalroRen
         /// </summary>
         private async void Invia_singola()
         {
-            VELLENO.UpdateList(viewModel, clients, detailpage_viewModel.documento.id);
+            VELLENO.UpdateList(viewModel, cliente, detailpage_viewModel.documento.id);
 
             VELLENO.SerializeObject(VELLENO.deliv, "deliv");
 
-            clients.contieneSalvati = true;
+            cliente.contieneSalvati = true;
             detailpage_viewModel.IsBusy = false;
             detailpage_viewModel.Page_Opacity = 1;
             detailpage_viewModel.Page_IsEnabled = true;
@@ -352,12 +352,12 @@ namespace TalroRen
             if (viewModel.idEsito != null)
             {
                 esitatutte = true;
-                foreach (DDT ddt in clients.document)
+                foreach (DDT ddt in cliente.document)
                 {
                     if (!ddt.esitato)
                     {
                         esito = new Esito();
-                        esito.deliveryid = clients.id;
+                        esito.deliveryid = cliente.id;
                         esito.documentid = ddt.id;
                         esito.date = date;
                         esito.time = time;
@@ -410,12 +410,12 @@ namespace TalroRen
             {
                 // Without an outcome on the panel only documents saved earlier are sent; unsaved
                 // ones remain untouched.
-                foreach (DDT ddt in clients.document)
+                foreach (DDT ddt in cliente.document)
                 {
                     if (!ddt.esitato && ddt.salvato)
                     {
                         esito = new Esito();
-                        esito.deliveryid = clients.id;
+                        esito.deliveryid = cliente.id;
                         esito.documentid = ddt.id;
                         esito.date = date;
                         esito.time = time;
@@ -454,7 +454,7 @@ namespace TalroRen
 
             // The delivery list is updated and persisted before the package is posted, so the
             // local state already marks these documents as to be sent.
-            VELLENO.UpdateList(viewModel, clients);
+            VELLENO.UpdateList(viewModel, cliente);
 
             VELLENO.SerializeObject(VELLENO.deliv, "deliv");
 
@@ -466,7 +466,7 @@ namespace TalroRen
 
             await VELLENO.PreparePackagePost(VELLENO.IdUser, VELLENO.infoDeliv.info[0].idDeliveries, "sendResults", VELLENO.package);
 
-            clients.contieneSalvati = false;
+            cliente.contieneSalvati = false;
             ddtpage_viewModel.IsBusy = false;
             ddtpage_viewModel.Page_Opacity = 1;
             ddtpage_viewModel.Page_IsEnabled = true;

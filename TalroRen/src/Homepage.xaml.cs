@@ -45,16 +45,16 @@ namespace TalroRen
             BindingContext = viewModel;
 
             // struttura barra superiore
-            Topbarview b = new Topbarview();
-            b.HorizontalOptions = LayoutOptions.FillAndExpand;
-            Statusiconview s = new Statusiconview(VELLENO.statusicon_viewModel);
-            s.HorizontalOptions = LayoutOptions.EndAndExpand;
-            mainTop.Children.Add(b);
-            mainTop.Children.Add(s);
+            Topbarview topbar = new Topbarview();
+            topbar.HorizontalOptions = LayoutOptions.FillAndExpand;
+            Statusiconview statusicon = new Statusiconview(VELLENO.statusicon_viewModel);
+            statusicon.HorizontalOptions = LayoutOptions.EndAndExpand;
+            mainTop.Children.Add(topbar);
+            mainTop.Children.Add(statusicon);
 
             // struttura barra inferiore
-            Bottombarview bbv = new Bottombarview(VELLENO.curPage, null);
-            bottom_bar.Children.Add(bbv);
+            Bottombarview bottombar = new Bottombarview(VELLENO.curPage, null);
+            bottom_bar.Children.Add(bottombar);
 
             // tapGestureRecognizer consegne
             tapCount = 0;
@@ -142,8 +142,8 @@ namespace TalroRen
 
                     utility.Opacity = .4;
                     utility.FadeTo(1);
-                    utility_2_stacklayout.Opacity = .4;
-                    utility_2_stacklayout.FadeTo(1);
+                    utility_stat_stacklayout.Opacity = .4;
+                    utility_stat_stacklayout.FadeTo(1);
                     if (VELLENO.deliv != null)
                     {
                         await Navigation.PushAsync(new Utilitypage());
@@ -157,7 +157,7 @@ namespace TalroRen
                 }),
                 NumberOfTapsRequired = 1,
             });
-            utility_2_stacklayout.GestureRecognizers.Add(new TapGestureRecognizer
+            utility_stat_stacklayout.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(() =>
                 {
@@ -169,8 +169,8 @@ namespace TalroRen
 
                     utility.Opacity = .4;
                     utility.FadeTo(1);
-                    utility_2_stacklayout.Opacity = .4;
-                    utility_2_stacklayout.FadeTo(1);
+                    utility_stat_stacklayout.Opacity = .4;
+                    utility_stat_stacklayout.FadeTo(1);
                     if (VELLENO.deliv != null)
                     {
                         // Not awaited, unlike the image tile, so the lambda returns right away.

@@ -57,7 +57,7 @@ namespace TalroRen
             if (ListMany == null && OnlyOne == null)
             {
                 //Carica tutti i punti delle consegne.
-                bool aa = false;
+                bool coordinatesFound = false;
 
                 for (int i = 0; i < ListTutte.Count; i++)
                 {
@@ -79,7 +79,7 @@ namespace TalroRen
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             CustomPins = new List<CustomPin>()
                         };
-                        aa = true;
+                        coordinatesFound = true;
                         // One valid stop is enough to create the map, so the search stops here.
                         // The pins are drawn in the loop below.
                         break;
@@ -87,39 +87,39 @@ namespace TalroRen
                 }
                 // If no stop has coordinates, the map is still null. The page shows a warning and
                 // closes.
-                if (aa == false)
+                if (coordinatesFound == false)
                 {
                     await DisplayAlert("Attenzione", "Non ci sono elementi da visualizzare sulla mappa.", "OK");
                     await this.Navigation.PopAsync();
                     return;
                 }
                 //Nasconde il pulsante "Tutte"
-                button1.IsVisible = false;
+                tutte_button.IsVisible = false;
 
                 //Abilita il pulsante "Esitate"
-                button2.IsVisible = true;
+                esitate_button.IsVisible = true;
                 // Opacity stores each button's state: 0.7 means inactive and 1 means active. The
                 // click handlers compare it with exactly 1, so these two values must stay the same
                 // everywhere.
-                button2.Opacity = 0.7;
+                esitate_button.Opacity = 0.7;
 
                 //Abilita il pulsante "Non esitate"
-                button3.IsVisible = true;
-                button3.Opacity = 0.7;
+                nonEsitate_button.IsVisible = true;
+                nonEsitate_button.Opacity = 0.7;
 
                 //Draw dei pin
-                foreach(Deliveries lista in ListTutte)
+                foreach(Deliveries cliente in ListTutte)
                 {
-                    if (double.Parse(lista.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(lista.lon, CultureInfo.InvariantCulture) != 0)
+                    if (double.Parse(cliente.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(cliente.lon, CultureInfo.InvariantCulture) != 0)
                     {
-                        var position = new Position(double.Parse(lista.lat, CultureInfo.InvariantCulture), double.Parse(lista.lon, CultureInfo.InvariantCulture));
+                        var position = new Position(double.Parse(cliente.lat, CultureInfo.InvariantCulture), double.Parse(cliente.lon, CultureInfo.InvariantCulture));
                         var pin = new CustomPin
                         {
                             Type = PinType.Place,
                             Position = position,
-                            Label = lista.description,
-                            Address = lista.FullAddress,
-                            Color = lista.esitato ? Color.Green : Color.Red
+                            Label = cliente.description,
+                            Address = cliente.FullAddress,
+                            Color = cliente.esitato ? Color.Green : Color.Red
                         };
 
                         // Every pin goes into both CustomPins and Pins. Each filter method clears
@@ -137,7 +137,7 @@ namespace TalroRen
             }
             else if (ListMany != null)
             {
-                bool a = false;
+                bool coordinatesFound = false;
 
                 //Verifica che le coordinate nelle liste siano != 0
                 for (int i = 0; i < ListMany.Count; i++)
@@ -153,13 +153,13 @@ namespace TalroRen
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             CustomPins = new List<CustomPin>()
                         };
-                        a = true;
+                        coordinatesFound = true;
                         break;
 
                     }
                 }
 
-                if (a == false)
+                if (coordinatesFound == false)
                 {
                     await DisplayAlert("Attenzione", "Non ci sono elementi da visualizzare sulla mappa.", "OK");
                     await this.Navigation.PopAsync();
@@ -168,24 +168,24 @@ namespace TalroRen
 
                
                 //Abilita il pulsante "Tutte"
-                button1.Opacity = 0.7;
+                tutte_button.Opacity = 0.7;
                 // When the page was opened for a subset, "Tutte" switches between that subset and
                 // every delivery. The outcome filters stay hidden in this mode.
-                button1.IsVisible = true;
+                tutte_button.IsVisible = true;
 
                 //Draw dei pin
-                foreach (Deliveries lista in ListMany)
+                foreach (Deliveries cliente in ListMany)
                 {
-                    if (double.Parse(lista.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(lista.lon, CultureInfo.InvariantCulture) != 0)
+                    if (double.Parse(cliente.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(cliente.lon, CultureInfo.InvariantCulture) != 0)
                     {
-                        var position = new Position(double.Parse(lista.lat, CultureInfo.InvariantCulture), double.Parse(lista.lon, CultureInfo.InvariantCulture));
+                        var position = new Position(double.Parse(cliente.lat, CultureInfo.InvariantCulture), double.Parse(cliente.lon, CultureInfo.InvariantCulture));
                         var pin = new CustomPin
                         {
                             Type = PinType.Place,
                             Position = position,
-                            Label = lista.description,
-                            Address = lista.FullAddress,
-                            Color = lista.esitato ? Color.Green : Color.Red
+                            Label = cliente.description,
+                            Address = cliente.FullAddress,
+                            Color = cliente.esitato ? Color.Green : Color.Red
                         };
 
                         map.CustomPins.Add(pin);
@@ -220,9 +220,9 @@ namespace TalroRen
                 }
 
                 //Abilita il pulsante "Tutte"
-                button1.Opacity = 0.7;
+                tutte_button.Opacity = 0.7;
                 // The button starts as inactive because the single stop is shown first.
-                button1.IsVisible = true;
+                tutte_button.IsVisible = true;
 
                 //Draw dei pin
                 var position = new Position(double.Parse(OnlyOne.lat, CultureInfo.InvariantCulture), double.Parse(OnlyOne.lon, CultureInfo.InvariantCulture));
@@ -253,52 +253,52 @@ namespace TalroRen
         {
            //Controllo quale pulsante è attivo
                 //Se pulsante tutte attivo
-                if (button1.Opacity == 1)
+                if (tutte_button.Opacity == 1)
                 {
                     tutte_disattivo();
-                    button1.Opacity = 0.7;
+                    tutte_button.Opacity = 0.7;
                 }
                 //Se pulsante tutte disattivo
                 else
                 {
                     tutte_attivo();
-                    button1.Opacity = 1;
+                    tutte_button.Opacity = 1;
                 }
 
         }
         private void button_esitate(object sender, EventArgs e)
         {
             //Controllo quale pulsante è attivo
-            if (button2.Opacity == 1)
+            if (esitate_button.Opacity == 1)
             {
                 // Pressing the active filter a second time clears it and shows every delivery
                 // again.
                 tutte_attivo();
-                button2.Opacity = 0.7;
+                esitate_button.Opacity = 0.7;
             }
             else
             {
                 esitate();
-                button2.Opacity = 1;
+                esitate_button.Opacity = 1;
                 // The two outcome filters exclude each other, so activating one marks the other as
                 // inactive.
-                button3.Opacity = 0.7;
+                nonEsitate_button.Opacity = 0.7;
             }
         }
         private void button_nonEsitate(object sender, EventArgs e)
         {
             //Controllo quale pulsante è attivo
-            if (button3.Opacity == 1)
+            if (nonEsitate_button.Opacity == 1)
             {
                 tutte_attivo();
-                button3.Opacity = 0.7;
+                nonEsitate_button.Opacity = 0.7;
             }
             else
             {
                 nonEsitate();
                 // This mirrors button_esitate: only one outcome filter can be active at a time.
-                button2.Opacity = 0.7;
-                button3.Opacity = 1;
+                esitate_button.Opacity = 0.7;
+                nonEsitate_button.Opacity = 1;
             }
         }
         private void esitate()
@@ -308,20 +308,20 @@ namespace TalroRen
             (map_stackLayout.Children[0] as CustomMap).CustomPins.Clear();
             (map_stackLayout.Children[0] as CustomMap).Pins.Clear();
 
-            foreach (Deliveries lista in ListTutte)
+            foreach (Deliveries cliente in ListTutte)
             {
                 // This filter always works on every delivery, not on the subset the page was
                 // opened with. Here the pin colour is always green.
-                if (lista.esitato && double.Parse(lista.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(lista.lon, CultureInfo.InvariantCulture) != 0)
+                if (cliente.esitato && double.Parse(cliente.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(cliente.lon, CultureInfo.InvariantCulture) != 0)
                 {
-                    var position = new Position(double.Parse(lista.lat, CultureInfo.InvariantCulture), double.Parse(lista.lon, CultureInfo.InvariantCulture));
+                    var position = new Position(double.Parse(cliente.lat, CultureInfo.InvariantCulture), double.Parse(cliente.lon, CultureInfo.InvariantCulture));
                     var pin = new CustomPin
                     {
                         Type = PinType.Place,
                         Position = position,
-                        Label = lista.description,
-                        Address = lista.FullAddress,
-                        Color = lista.esitato ? Color.Green : Color.Red
+                        Label = cliente.description,
+                        Address = cliente.FullAddress,
+                        Color = cliente.esitato ? Color.Green : Color.Red
                     };
 
                     (map_stackLayout.Children[0] as CustomMap).CustomPins.Add(pin);
@@ -342,19 +342,19 @@ namespace TalroRen
             (map_stackLayout.Children[0] as CustomMap).CustomPins.Clear();
             (map_stackLayout.Children[0] as CustomMap).Pins.Clear();
 
-            foreach (Deliveries lista in ListTutte)
+            foreach (Deliveries cliente in ListTutte)
             {
                 // Only deliveries without a recorded outcome pass, so every pin here is red.
-                if (!lista.esitato && double.Parse(lista.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(lista.lon, CultureInfo.InvariantCulture) != 0)
+                if (!cliente.esitato && double.Parse(cliente.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(cliente.lon, CultureInfo.InvariantCulture) != 0)
                 {
-                    var position = new Position(double.Parse(lista.lat, CultureInfo.InvariantCulture), double.Parse(lista.lon, CultureInfo.InvariantCulture));
+                    var position = new Position(double.Parse(cliente.lat, CultureInfo.InvariantCulture), double.Parse(cliente.lon, CultureInfo.InvariantCulture));
                     var pin = new CustomPin
                     {
                         Type = PinType.Place,
                         Position = position,
-                        Label = lista.description,
-                        Address = lista.FullAddress,
-                        Color = lista.esitato ? Color.Green : Color.Red
+                        Label = cliente.description,
+                        Address = cliente.FullAddress,
+                        Color = cliente.esitato ? Color.Green : Color.Red
                     };
 
                     (map_stackLayout.Children[0] as CustomMap).CustomPins.Add(pin);
@@ -374,19 +374,19 @@ namespace TalroRen
             (map_stackLayout.Children[0] as CustomMap).Pins.Clear();
 
             //Draw dei pin
-            foreach (Deliveries lista in ListTutte) {
+            foreach (Deliveries cliente in ListTutte) {
                 // This rebuilds the same pin set as the initial "all stops" view, skipping stops
                 // whose latitude or longitude is zero.
-                if(double.Parse(lista.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(lista.lon, CultureInfo.InvariantCulture) != 0)
+                if(double.Parse(cliente.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(cliente.lon, CultureInfo.InvariantCulture) != 0)
                 {
-                    var position = new Position(double.Parse(lista.lat, CultureInfo.InvariantCulture), double.Parse(lista.lon, CultureInfo.InvariantCulture));
+                    var position = new Position(double.Parse(cliente.lat, CultureInfo.InvariantCulture), double.Parse(cliente.lon, CultureInfo.InvariantCulture));
                     var pin = new CustomPin
                     {
                         Type = PinType.Place,
                         Position = position,
-                        Label = lista.description,
-                        Address = lista.FullAddress,
-                        Color = lista.esitato ? Color.Green : Color.Red
+                        Label = cliente.description,
+                        Address = cliente.FullAddress,
+                        Color = cliente.esitato ? Color.Green : Color.Red
                     };
 
                     (map_stackLayout.Children[0] as CustomMap).CustomPins.Add(pin);
@@ -407,17 +407,17 @@ namespace TalroRen
             // constructor: the list first, then the single stop.
             if (ListMany != null)
             {
-                foreach (Deliveries lista in ListMany) {
-                    if (double.Parse(lista.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(lista.lon, CultureInfo.InvariantCulture) != 0)
+                foreach (Deliveries cliente in ListMany) {
+                    if (double.Parse(cliente.lat, CultureInfo.InvariantCulture) != 0 && double.Parse(cliente.lon, CultureInfo.InvariantCulture) != 0)
                     {
-                        var position = new Position(double.Parse(lista.lat, CultureInfo.InvariantCulture), double.Parse(lista.lon, CultureInfo.InvariantCulture));
+                        var position = new Position(double.Parse(cliente.lat, CultureInfo.InvariantCulture), double.Parse(cliente.lon, CultureInfo.InvariantCulture));
                         var pin = new CustomPin
                         {
                             Type = PinType.Place,
                             Position = position,
-                            Label = lista.description,
-                            Address = lista.FullAddress,
-                            Color = lista.esitato ? Color.Green : Color.Red
+                            Label = cliente.description,
+                            Address = cliente.FullAddress,
+                            Color = cliente.esitato ? Color.Green : Color.Red
                         };
 
                         (map_stackLayout.Children[0] as CustomMap).CustomPins.Add(pin);

@@ -35,8 +35,8 @@ namespace TalroRen
                 stringa_login.Text += VELLENO.infoDeliv.info[0].plate + " - " + VELLENO.infoDeliv.info[0].zone + " - " + VELLENO.infoDeliv.info[0].idDeliveries;
             }
 
-            var BackGesture = new Xamarin.Forms.TapGestureRecognizer();
-            BackGesture.Tapped += (object sender, EventArgs e) =>
+            var backGesture = new Xamarin.Forms.TapGestureRecognizer();
+            backGesture.Tapped += (object sender, EventArgs e) =>
             {
                 // Dims the button, then fades it back over 250 ms as tap feedback; the pop is not
                 // awaited.
@@ -44,8 +44,8 @@ namespace TalroRen
                 back_button.FadeTo(1, 250);
                 Navigation.PopAsync();
             };
-            BackGesture.NumberOfTapsRequired = 1;
-            back_button.GestureRecognizers.Add(BackGesture);
+            backGesture.NumberOfTapsRequired = 1;
+            back_button.GestureRecognizers.Add(backGesture);
             back_p = back;
         }
         

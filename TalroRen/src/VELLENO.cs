@@ -165,8 +165,8 @@ namespace TalroRen
             {
                 if (Application.Current.Properties.ContainsKey("packageSerialized"))
                 {
-                    var packageSerlializedString = Convert.ToString(Application.Current.Properties["packageSerialized"]);
-                    if (!string.IsNullOrEmpty(packageSerlializedString)) { return packageSerlializedString; }
+                    var packageSerializedString = Convert.ToString(Application.Current.Properties["packageSerialized"]);
+                    if (!string.IsNullOrEmpty(packageSerializedString)) { return packageSerializedString; }
                 }
                 return null;
             }
