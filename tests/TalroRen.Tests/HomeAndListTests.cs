@@ -11,7 +11,7 @@ namespace TalroRen.Tests
         static readonly string[] Mapped = { "Alimentari Rossi", "Bar Sport di Colombo", "Farmacia Esposito" };
 
         [Fact]
-        public void J3_AScannedCardIdFillsTheFieldOnlyWhenNumeric()
+        public void AScannedCardIdFillsTheFieldOnlyWhenNumeric()
         {
             Launch();
             Phone.Tap("barcode.png");
@@ -49,7 +49,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J4_HomeShowsTheTotalsOfTheList()
+        public void HomeShowsTheTotalsOfTheList()
         {
             Launch();
             Login();
@@ -59,7 +59,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J5_TheClientListSearchesReloadsAndRefreshesWhenTheTimerAsks()
+        public void TheClientListSearchesReloadsAndRefreshesWhenTheTimerAsks()
         {
             using var server = new OwnServer(Servers);
             Launch();
@@ -92,7 +92,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J6_AClientsDocumentsComeWithTheStopsOutcomePanel()
+        public void AClientsDocumentsComeWithTheStopsOutcomePanel()
         {
             Launch();
             Login();
@@ -112,7 +112,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J13_TheMapShowsTheListASubsetOrOneClientWithItsFilters()
+        public void TheMapShowsTheListASubsetOrOneClientWithItsFilters()
         {
             using var server = new OwnServer(Servers);
             server.Post("C101", "D10101", "D10102");
@@ -158,7 +158,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J14_ACompletedStopShowsItsDocumentsWithPhotoAndSignature()
+        public void ACompletedStopShowsItsDocumentsWithPhotoAndSignature()
         {
             using var server = new OwnServer(Servers);
             Environment.SetEnvironmentVariable("DEVICE_LOCATION", "45.4953,9.2186");
@@ -202,7 +202,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J16_InfoShowsTheVersionAndOpensMailHelpAndWeb()
+        public void InfoShowsTheVersionAndOpensMailHelpAndWeb()
         {
             Launch();
             Phone.Tap("Info");
@@ -216,7 +216,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J18_CloseEndsTheAppAndKeepsTheLogin()
+        public void CloseEndsTheAppAndKeepsTheLogin()
         {
             Launch();
             Login();
@@ -241,7 +241,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J19_TheTimerRaisesTheAlertIconUntilItIsAcknowledged()
+        public void TheTimerRaisesTheAlertIconUntilItIsAcknowledged()
         {
             Launch();
             Login();
@@ -258,7 +258,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J20_ResumeRefreshesAValidSessionAndSendsAnExpiredOneToLogin()
+        public void ResumeRefreshesAValidSessionAndSendsAnExpiredOneToLogin()
         {
             using var server = new OwnServer(Servers);
             Launch();
@@ -286,7 +286,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J21_OnlyANewerStoreVersionOffersTheStore()
+        public void OnlyANewerStoreVersionOffersTheStore()
         {
             Launch();
             Login();
@@ -309,7 +309,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J22_RefusedPermissionsAndAMissingCameraAreToldWhereTheyAreNeeded()
+        public void RefusedPermissionsAndAMissingCameraAreToldWhereTheyAreNeeded()
         {
             // Everything refused at the start does not stop the app.
             Environment.SetEnvironmentVariable("DEVICE_DENY", "LocationWhenInUse,LocationAlways,StorageRead,StorageWrite,Camera");

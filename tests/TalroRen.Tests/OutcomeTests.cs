@@ -20,7 +20,7 @@ namespace TalroRen.Tests
         static string Media => Path.Combine(Phone.DeviceDir, "files", "Pictures", "Test");
 
         [Fact]
-        public void J7_DetailSavesTheDocumentsOutcomeAndAsksBeforeLeavingUnsaved()
+        public void DetailSavesTheDocumentsOutcomeAndAsksBeforeLeavingUnsaved()
         {
             Launch();
             Login();
@@ -57,7 +57,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J8_OutcomeAndSubOutcomeComeBackToTheStop()
+        public void OutcomeAndSubOutcomeComeBackToTheStop()
         {
             Launch();
             Login();
@@ -74,7 +74,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J9_PhotoIsTakenViewedRetakenAndDeleted()
+        public void PhotoIsTakenViewedRetakenAndDeleted()
         {
             Launch();
             Login();
@@ -108,7 +108,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J10_NoteIsKeptUntilItIsEmptied()
+        public void NoteIsKeptUntilItIsEmptied()
         {
             Launch();
             Login();
@@ -127,7 +127,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J11_DrawnSignatureNeedsTheSignersNameAndIsSavedAsPng()
+        public void DrawnSignatureNeedsTheSignersNameAndIsSavedAsPng()
         {
             Launch();
             Login();
@@ -148,7 +148,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J12_SendingTheStopPostsEachDocumentUploadsPhotoAndSignatureAndMovesTheTotals()
+        public void SendingTheStopPostsEachDocumentUploadsPhotoAndSignatureAndMovesTheTotals()
         {
             Environment.SetEnvironmentVariable("DEVICE_LOCATION", "45.4953,9.2186");
             Launch();
@@ -174,7 +174,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J12_WithoutGpsTheUserIsToldAndTheSavedDocumentIsSentAnyway()
+        public void WithoutGpsTheUserIsToldAndTheSavedDocumentIsSentAnyway()
         {
             Launch();
             Login("1002", "B200");
@@ -194,7 +194,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J15_UtilitySendsTheOutcomesAndPhotosAFailedSendLeft()
+        public void UtilitySendsTheOutcomesAndPhotosAFailedSendLeft()
         {
             Environment.SetEnvironmentVariable("DEVICE_LOCATION", "45.6945,9.6821");
             Launch();
@@ -239,7 +239,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J17_LogoutSendsWhatIsPendingThenShowsLogin()
+        public void LogoutSendsWhatIsPendingThenShowsLogin()
         {
             Environment.SetEnvironmentVariable("DEVICE_LOCATION", "45.6497,9.6059");
             Launch();

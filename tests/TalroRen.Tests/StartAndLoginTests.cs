@@ -10,7 +10,7 @@ namespace TalroRen.Tests
         public StartAndLoginTests(Servers servers) : base(servers) { }
 
         [Fact]
-        public void J1_StartOpensLoginThenRestoresTodaysLogin()
+        public void StartOpensLoginThenRestoresTodaysLogin()
         {
             Launch();
             Assert.StartsWith("Loginpage", Phone.Screen());
@@ -23,7 +23,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J1_AnExpiredLoginEmptiesTheMediaFolderUnlessPhotosArePending()
+        public void AnExpiredLoginEmptiesTheMediaFolderUnlessPhotosArePending()
         {
             Launch();
             Login();
@@ -48,7 +48,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J2_LoginChecksItsFieldsAndTheServersAnswers()
+        public void LoginChecksItsFieldsAndTheServersAnswers()
         {
             Launch();
             Phone.Tap("Login");
@@ -78,7 +78,7 @@ namespace TalroRen.Tests
         }
 
         [Fact]
-        public void J2_ALoginPastItsLimitIsEndedAsASlowConnection()
+        public void ALoginPastItsLimitIsEndedAsASlowConnection()
         {
             var silent = new TcpListener(IPAddress.Loopback, 0);
             silent.Start();
